@@ -1,0 +1,60 @@
+using Landeza.Client.SharedComponents.Components;
+using Landeza.Client.SharedComponents.Services;
+
+
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
+
+using Landeza.Shared.User;
+
+using Toolbelt.Blazor.HeadElement;
+
+namespace Landeza.Client.SharedComponents.Pages;
+
+/// <summary>
+/// One page serves root, login, sign-up and password recovery; only "/recover-password" changes
+/// what it renders.
+/// </summary>
+[Route("/")]
+[Route("/login")]
+[Route("/signin")]
+[Route("/register")]
+[Route("/signup")]
+[Route("/recover-password")]
+public class Login : LoginBase
+{
+	[Inject] private IAppShell AppShell { get; set; } = default!;
+
+	/// <inheritdoc />
+	protected override void BuildRenderTree(RenderTreeBuilder __builder) {
+		__builder.OpenComponent<Title>(0);
+		__builder.AddAttribute(1, "ChildContent", (RenderFragment)(__builder2 => __builder2.AddContent(2, Localizer["Log in/Sign up - {0}", AppShell.BrandName].ToString())));
+		__builder.CloseComponent();
+
+		__builder.AddMarkupContent(3, "\n\n");
+
+		__builder.OpenComponent<MainContainer>(4);
+		__builder.AddAttribute(5, "ChildContent", (RenderFragment)(__ => {
+			// A substring check on the full URI, so any address containing "/recover-password",
+			// including in its query, shows the recovery form.
+			if (Navigation.Uri.Contains("/recover-password")) {
+				__.OpenComponent<LoginEmbeddedForm>(6);
+				// A fresh form model is created on every render of this fragment.
+				__.AddComponentParameter(7, "PasswordRecoveryForm", new PasswordRecoveryForm());
+				__.AddComponentParameter(8, "IsRegistrationFormOpen", false);
+				__.CloseComponent();
+
+				return;
+			}
+
+			__.OpenComponent<LoginEmbeddedForm>(9);
+			__.AddComponentParameter(10, "LoginSignupForm", new LoginForm());
+			// Every route except recovery opens with the login/sign-up form and registration
+			// enabled.
+			__.AddComponentParameter(11, "IsRegistrationFormOpen", true);
+			__.CloseComponent();
+		}));
+		__builder.CloseComponent();
+	}
+}
