@@ -11,7 +11,6 @@ using Microsoft.Extensions.Logging;
 using Microsoft.JSInterop;
 using MudBlazor;
 using MudBlazor.Services;
-using Landeza.Client.SharedComponents.Extensions;
 using Landeza.Client.SharedComponents.Models;
 using Landeza.Client.SharedComponents.Models.Enums;
 using Landeza.Client.SharedComponents.Services;

@@ -2,7 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.WebAssembly.Hosting;
 using MudBlazor;
-using Landeza.Client.SharedComponents.Extensions;
 using Landeza.Client.SharedComponents.Models;
 using Landeza.Client.SharedComponents.Services;
 using Landeza.Shared;

@@ -300,7 +300,7 @@ public class LoginEmbeddedForm : LocalizableComponentBase, IDisposable
 			// old value.
 			SetLoginOrSignup();
 
-			var result = null as Shared.WebResult;
+			var result = null as Landeza.Shared.WebResult;
 			// Both paths send the light colour index and the dark-mode flag. Only sign-up also
 			// sends the dark colour and the system-theming preference, because sign-up creates the
 			// stored theme.

@@ -26,7 +26,7 @@ namespace Landeza.Client.SharedComponents.Helpers
             {
                 var updatedStorage = _serviceProvider.GetRequiredService<IUpdatedStorage<DefaultDbDexieStorage>>();
 
-                var settings = await updatedStorage.GetLocal<Shared.ClientConfiguration>("ClientConfiguration", cancellationToken);
+                var settings = await updatedStorage.GetLocal<Landeza.Shared.ClientConfiguration>("ClientConfiguration", cancellationToken);
                 var baseAddress = settings?.BackendBaseAddress ?? _defaultBaseAddress;
                 Console.WriteLine("REQUEST_URI:[" + baseAddress + request.RequestUri?.PathAndQuery + "]");
 

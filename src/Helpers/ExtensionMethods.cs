@@ -135,7 +135,7 @@ public static class ExtensionMethods
             var updatedStorage = host.Services.GetRequiredService<IUpdatedStorage<DefaultDbDexieStorage>>();
             var publicCache = host.Services.GetService<PublicCacheData>();
             var status = host.Services.GetRequiredService<AppStatusService>();
-            var settings = await updatedStorage.GetLocal<Shared.ClientConfiguration>("ClientConfiguration", ct);
+            var settings = await updatedStorage.GetLocal<Landeza.Shared.ClientConfiguration>("ClientConfiguration", ct);
             if (settings is null)
             {
                 settings = descriptor.DefaultConfiguration();

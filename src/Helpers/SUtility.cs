@@ -56,7 +56,7 @@ public static class SUtility
     /// Example: "[ERR12]  Not found" becomes "[ERR12] " followed by the localized "Not found". Null
     /// or whitespace gives the generic error text.
     /// </summary>
-    public static string ToFeedback(string message)
+    public static string ToFeedback(this string message)
     {
         if (string.IsNullOrWhiteSpace(message))
             return Localize(UnexpectedError);
@@ -197,7 +197,7 @@ public static class SUtility
     /// <summary>
     /// Deserializes JSON into a caller-known type, with camel case or plain naming.
     /// </summary>
-    public static T Deserialize<T>(string value, bool withCamelCase = true)
+    public static T Deserialize<T>(this string value, bool withCamelCase = true)
     {
         return withCamelCase ? JsonSerializer.Deserialize<T>(value, LandezaJson.CamelCase)
             : JsonSerializer.Deserialize<T>(value, LandezaJson.Plain);

@@ -73,7 +73,10 @@ public static class ServicesExtensions
                 .AddSingleton(typeof(CoalescingStringLocalizer))
                 .AddSingleton<SharedData>()
                 .AddSingleton<PublicCacheData>()
+                .AddSingleton(descriptor)
                 .AddScoped<DefaultDbDexieStorage>()
+                .AddScoped<DbHelper.DbResolver>(sp => key =>
+                    key == nameof(DefaultDbDexieStorage) ? sp.GetRequiredService<DefaultDbDexieStorage>() : null)
                 .AddScoped(typeof(IUpdatedStorage<>), typeof(UpdatedStorage<>))
                 .AddScoped(typeof(IExportService<>), typeof(ExportService<>))
                 .AddScoped(provider =>

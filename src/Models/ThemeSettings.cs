@@ -54,6 +54,6 @@ public class ThemeSettings
     public ThemeType ThemeType()
     {
         // Auto whenever system theming is preferred, whatever ThemeIsDarkMode says.
-        return PreferSystemTheming ? Shared.User.ThemeType.Auto : ThemeIsDarkMode ? Shared.User.ThemeType.Dark : Shared.User.ThemeType.Light;
+        return PreferSystemTheming ? Landeza.Shared.User.ThemeType.Auto : ThemeIsDarkMode ? Landeza.Shared.User.ThemeType.Dark : Landeza.Shared.User.ThemeType.Light;
     }
 }

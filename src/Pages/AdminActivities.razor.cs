@@ -17,8 +17,8 @@ using Models;
 using Models.Enums;
 using MudBlazor;
 using Services;
-using Shared;
-using Shared.User;
+using Landeza.Shared;
+using Landeza.Shared.User;
 using Storage;
 
 [Authorize(Policy = "isAdmin")]
@@ -293,7 +293,7 @@ public class AdminActivities : LocalizableComponentBase
 
 	protected override async Task OnInitializedAsync()
 	{
-		CascadingState.MainLayout?.Refresh(SuperAppAdminNavigation.Items, isAbsoluteBack: false, restorePreviousBackOnDispose: true);
+		CascadingState.MainLayout?.Refresh(SuperAppAdminNavigation.Items, false, true);
 		// Show the locally cached list first so the grid has rows while the server request runs;
 		// the fresh list replaces it in ReloadStats.
 		List<ViewUserStats> cachedUserStats = await UpdatedStorage.GetAll<ViewUserStats>("UserStatsCacheOnly");
@@ -467,7 +467,7 @@ public class AdminActivities : LocalizableComponentBase
 		string question = userStats.IsBanned ?
 			Localizer["Unban {0}? The account can sign in again right away.", userStats.UserName]
 			: Localizer["Ban {0}? The account is signed out within a minute and cannot sign in until it is unbanned.", userStats.UserName];
-		PopupAnswer answer = await DialogService.ShowPopup(question, type: PopupType.YesNo, style: PopupStyle.Warning);
+		PopupAnswer answer = await DialogService.ShowPopup(question, PopupType.YesNo, PopupStyle.Warning);
 		if (answer != PopupAnswer.Yes)
 		{
 			return;
@@ -498,7 +498,7 @@ public class AdminActivities : LocalizableComponentBase
 	private async Task DownloadBackup()
 	{
 		PopupAnswer answer = await DialogService.ShowPopup(Localizer["The backup holds every account of this app, including emails and password hashes. Download it?"],
-			type: PopupType.YesNo, style: PopupStyle.Warning);
+			PopupType.YesNo, PopupStyle.Warning);
 		if (answer != PopupAnswer.Yes)
 		{
 			return;

@@ -443,7 +443,7 @@ public class Scan : LocalizableComponentBase
     {
         Logger.Process("INITIALIZING_ ASYNC {0}", nameof(Scan), LogLevel.Information);
 
-        CascadingState.MainLayout?.Refresh(SuperAppScanNavigation.Items, disableBackButton: false, refresh: true);
+        CascadingState.MainLayout?.Refresh(SuperAppScanNavigation.Items, false, true);
 
         // PrivateCacheData is read once per page load. A cached-invitation check in FindSharedItem
         // sees this snapshot.
@@ -620,7 +620,7 @@ public class Scan : LocalizableComponentBase
             // crosses midnight. For example, 22:30 and 07:15 fall inside it and 12:00 does not.
             // This only changes the struct field here; the reader sees it on the next render,
             // through the VideoProperties attribute.
-            if (IsMobile && SUtility.TimeBetween(currentTime: DateTime.Now, startTime: new TimeSpan(18, 0, 0), endTime: new TimeSpan(9, 0, 0)))
+            if (IsMobile && SUtility.TimeBetween(DateTime.Now, new TimeSpan(18, 0, 0), new TimeSpan(9, 0, 0)))
                 VideoProperties.Torch = true;
 
             // A non-null DOM exception name means the preview could not start. The error is
@@ -631,7 +631,7 @@ public class Scan : LocalizableComponentBase
             {
                 await CascadingState.ProcessError(
                     new Exception(args.DOMExceptionName + ": " + args.DOMExceptionMessage),
-                    caller: "Scan.StartVideo"
+                    "Scan.StartVideo"
                     );
 
                 CameraFailure = CameraFailures.FromDomException(args.DOMExceptionName);
@@ -668,7 +668,7 @@ public class Scan : LocalizableComponentBase
         }
         catch (Exception ex)
         {
-            await Logger.ProcessError(ex, caller: "Scan.StartVideo");
+            await Logger.ProcessError(ex, "Scan.StartVideo");
         }
     }
 
@@ -736,7 +736,7 @@ public class Scan : LocalizableComponentBase
         }
         catch (Exception ex)
         {
-            await Logger.ProcessError(ex, caller: "Scan.StartDecodeBarcodeFromStreamAsync");
+            await Logger.ProcessError(ex, "Scan.StartDecodeBarcodeFromStreamAsync");
         }
     }
 
@@ -758,7 +758,7 @@ public class Scan : LocalizableComponentBase
         if (string.IsNullOrEmpty(result) || result.StartsWith("[E]"))
         {
             if (!string.IsNullOrEmpty(result))
-                await Logger.ProcessError(result, caller: "Scan.QrCodeDecodeResult");
+                await Logger.ProcessError(result, "Scan.QrCodeDecodeResult");
 
             InvitationErrorMessage = Localizer["Can't process the image, QrCode not found"];
             IsDisabled = false;
@@ -865,7 +865,7 @@ public class Scan : LocalizableComponentBase
         }
         catch (Exception ex)
         {
-            await Logger.ProcessError(ex, caller: "Scan.FindSharedItem");
+            await Logger.ProcessError(ex, "Scan.FindSharedItem");
         }
     }
 

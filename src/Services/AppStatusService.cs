@@ -34,9 +34,9 @@ public class AppStatusService
         return JSRuntimeExtensions.InvokeAsync<bool>(_jsRuntime, "tryPersistData");
     }
 
-    public void StartStopOnlinePing(bool shouldStart)
+    public void StartStopOnlinePing(bool start)
     {
-        JSInProcessRuntimeExtensions.InvokeVoid(JsSyncRuntime, "startStopOnlinePing", shouldStart);
+        JSInProcessRuntimeExtensions.InvokeVoid(JsSyncRuntime, "startStopOnlinePing", start);
     }
 
     public void StartReleaseWatch()

@@ -5,14 +5,12 @@ using Microsoft.Extensions.Logging;
 using MudBlazor;
 using MudBlazor.Extensions;
 using Landeza.Client.SharedComponents.Storage;
-using Landeza.Shared.Enum;
 using Landeza.Shared.User;
 using Landeza.Client.SharedComponents.Models;
 using System.Net;
 using Landeza.Shared;
 
 using Landeza.Client.SharedComponents.Helpers;
-using Landeza.Shared.Info;
 
 namespace Landeza.Client.SharedComponents.Services;
 
@@ -166,7 +164,7 @@ public class AuthenticationService : IAuthenticationService
             // now on.
             await _updatedStorage.SetLocal<AccessToken>("Tkn", null, ct);
 
-            _updatedStorage.RemoveFromMemoryCache("ViewUserStats", "ViewUserGroup", "ViewUserPolicy", "ViewLog", "AuthData", "PrivateCacheData");
+            _updatedStorage.RemoveFromMemoryCache("UserStatsCacheOnly", "UserGroups", "ServerLogs", "AuthData", "PrivateCacheData");
             
             // Runs last so the UI only updates after the local data is gone.
             await _authStateProvider.NotifyLogout(ct);

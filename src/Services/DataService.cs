@@ -53,7 +53,7 @@ public class DataService
   private async Task<WebResult> HandleFailure(HttpResponseMessage response, CancellationToken ct = default)
   {
     var content = await response.Content.ReadAsStringAsync(ct);
-    var result = SUtility.Deserialize<WebResult>(content, skipEncode: true);
+    var result = SUtility.Deserialize<WebResult>(content, true);
     if (response.StatusCode is HttpStatusCode.Unauthorized)
     {
       // Relies on the cascading state being set; this method never checks it for null.
@@ -125,12 +125,12 @@ public class DataService
       if (!response.IsSuccessStatusCode)
       {
         var msg = await response.Content.ReadAsStringAsync(ct);
-        result = SUtility.Deserialize<WebResult>(msg, skipEncode: true);
+        result = SUtility.Deserialize<WebResult>(msg, true);
         await _logger.ProcessError(result.ToString(_localizer), "DataService.GetLanguages", ct);
         return result;
       }
 
-      result.Data = SUtility.Deserialize<List<ViewLanguage>>(await response.Content.ReadAsStringAsync(ct), skipEncode: true);
+      result.Data = SUtility.Deserialize<List<ViewLanguage>>(await response.Content.ReadAsStringAsync(ct), true);
       return result;
     }
     catch (Exception ex)
@@ -153,7 +153,7 @@ public class DataService
         queryParams: [$"maxNumber={maxNumber}"]);
       if (!response.IsSuccessStatusCode)
         return [];
-      return SUtility.Deserialize<IList<ViewLog>>(await response.Content.ReadAsStringAsync(ct), skipEncode: true);
+      return SUtility.Deserialize<IList<ViewLog>>(await response.Content.ReadAsStringAsync(ct), true);
     }
     catch (Exception ex)
     {
@@ -218,7 +218,7 @@ public class DataService
   /// <summary>
   /// Errors are only logged, so the caller cannot tell whether the deletion happened.
   /// </summary>
-  public async Task DeleteOlderLogsThan(LogsModels.LogsFilter logsFilter, CancellationToken ct = default)
+  public async Task DeleteOlderLogsThan(Landeza.Shared.LogsModels.LogsFilter logsFilter, CancellationToken ct = default)
   {
     try
     {

@@ -4,7 +4,6 @@ using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using Microsoft.AspNetCore.Components.WebAssembly.Authentication;
 using Landeza.Shared;
-using Landeza.Shared.Helpers;
 using Landeza.Shared.Json;
 using Landeza.Client.SharedComponents.Helpers;
 using Landeza.Client.SharedComponents.Services;

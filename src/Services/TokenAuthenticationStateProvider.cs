@@ -153,7 +153,7 @@ public class TokenAuthenticationStateProvider : AuthenticationStateProvider
             if (result.Expires <= DateTimeOffset.UtcNow)
             {
                 await _updatedStorage.SetLocal<AccessToken?>("Tkn", null, ct);
-                await _updatedStorage.SetLocal<JwtUser?>(nameof(SUserStorage.AuthData), null, ct);
+                await _updatedStorage.SetLocal<JwtUser?>(Models.Enums.LocalStores.AuthData, null, ct);
                 return _anonymous;
             }
 

@@ -45,7 +45,7 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
                 return result;
             }
             // Data holds a UserForm only on success; callers must cast it back.
-            result.Data = SUtility.Deserialize<Shared.User.UserForm>(responseContent, true);
+            result.Data = SUtility.Deserialize<Landeza.Shared.User.UserForm>(responseContent, true);
             return result;
         }
         catch (Exception ex)

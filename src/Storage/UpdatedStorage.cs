@@ -16,6 +16,17 @@ public class UpdatedStorage<DbType> : IUpdatedStorage<DbType> where DbType : IDb
 
     public IDbStorage DbStorage { get; set; }
 
+    public UpdatedStorage(ILocalStorageService localStorage
+        , ISyncLocalStorageService syncLocalStorage
+        , IMemoryCache memoryCache
+        , DbType db)
+    {
+        _localStorage = localStorage;
+        _syncLocalStorage = syncLocalStorage;
+        _memoryCache = memoryCache;
+        DbStorage = db;
+    }
+
     public async ValueTask<List<T>?> GetAll<T>(string dbStore
         , CancellationToken ct = default)
     {

@@ -12,7 +12,6 @@ using MudBlazor;
 using Landeza.Client.SharedComponents.Models.Enums;
 using Landeza.Client.SharedComponents.Services;
 using Landeza.Shared;
-using Landeza.Shared.Serialisation;
 
 namespace Landeza.Client.SharedComponents.Components.Inputs
 {

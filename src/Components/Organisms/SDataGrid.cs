@@ -6,7 +6,7 @@ using MudBlazor;
 using Landeza.Client.SharedComponents.Helpers;
 using Landeza.Client.SharedComponents.Models;
 
-namespace Landeza.Client.SharedComponents.Components.Organisms;
+namespace Landeza.Client.SharedComponents.Components.Atoms;
 
 /// <summary>
 /// MudDataGrid preconfigurat amb les opcions habituals del projecte (dense, striped, només lectura).

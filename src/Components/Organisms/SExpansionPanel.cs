@@ -3,7 +3,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using MudBlazor;
 using Landeza.Client.SharedComponents.Models.Enums;
 
-namespace Landeza.Client.SharedComponents.Components.Organisms;
+namespace Landeza.Client.SharedComponents.Components.Atoms;
 
 /// <summary>
 /// Wraps a single SExpansionPanelItem in its own MudExpansionPanels, so each instance forms a

@@ -1,6 +1,4 @@
 using System.Linq.Expressions;
-using LocalizableBlazor;
-using LocalizableBlazor.Attributes;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;

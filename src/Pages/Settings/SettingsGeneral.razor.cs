@@ -5,14 +5,10 @@ using Microsoft.Extensions.Logging;
 using MudBlazor;
 using Landeza.Client.SharedComponents.Components;
 using Landeza.Client.SharedComponents.Components.Atoms;
-using Landeza.Client.SharedComponents.Components.Organisms;
 using Landeza.Client.SharedComponents.Helpers;
 using Landeza.Client.SharedComponents.Models;
 using Landeza.Client.SharedComponents.Services;
-using Landeza.Client.SharedComponents.Services.Handlers;
 using Landeza.Shared;
-using Landeza.Shared.Models;
-using Landeza.Shared.Validation;
 
 namespace Landeza.Client.SharedComponents.Pages.Settings;
 
@@ -38,7 +34,7 @@ public class SettingsGeneralBase : LocalizableComponentBase, IDisposable
 
 	protected override void OnInitialized()
 	{
-		_ = Logger.Process("INITIALIZING_ {0}", nameof(SettingsGeneral), LogLevel.Information);
+		Logger.Process("INITIALIZING_ {0}", nameof(SettingsGeneral), LogLevel.Information);
 		// Rebuilds the layout's side navigation from every registered mini-app tab; skipped when
 		// no main layout is cascaded.
 		CascadingState.MainLayout?.Refresh(SuperAppSettingsNavigation.Build(AppTabs));
@@ -56,7 +52,7 @@ public class SettingsGeneralBase : LocalizableComponentBase, IDisposable
 
 	public void Dispose()
 	{
-		_ = Logger.Process("DISPOSING_ {0}", nameof(SettingsGeneral), LogLevel.Information);
+		Logger.Process("DISPOSING_ {0}", nameof(SettingsGeneral), LogLevel.Information);
 	}
 
 	protected async Task Logout()
@@ -71,7 +67,7 @@ public class SettingsGeneralBase : LocalizableComponentBase, IDisposable
 			}
 
 			// A failed server logout also keeps the current user signed in here.
-			if (!await DataService.Logout(executeOnServer: true))
+			if (!await DataService.Logout())
 			{
 				return;
 			}
@@ -97,5 +93,5 @@ public class SettingsGeneralBase : LocalizableComponentBase, IDisposable
 		IsDisabled = false;
 	}
 
-	protected string DemoTargetForm { get; set; } = nameof(InsertDiscussionForm);
+	protected string DemoTargetForm { get; set; } = "InsertDiscussionForm";
 }

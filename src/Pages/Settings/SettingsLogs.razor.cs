@@ -6,9 +6,7 @@ using Landeza.Client.SharedComponents.Models;
 using Landeza.Client.SharedComponents.Models.LogsModels;
 using Landeza.Client.SharedComponents.Services;
 using Landeza.Client.SharedComponents.Storage;
-using Landeza.Client.SharedComponents.Services.Handlers;
 using Microsoft.Extensions.Logging;
-using Landeza.Shared.Models;
 using MudBlazor;
 
 namespace Landeza.Client.SharedComponents.Pages.Settings;
@@ -24,7 +22,7 @@ public class SettingsLogsBase : LocalizableComponentBase, IDisposable
 
 	protected override async Task OnInitializedAsync()
 	{
-		_ = Logger.Process("INITIALIZING_ ASYNC {0}", nameof(SettingsLogs), LogLevel.Information);
+		Logger.Process("INITIALIZING_ ASYNC {0}", nameof(SettingsLogs), LogLevel.Information);
 
 		CascadingState.MainLayout?.Refresh(SuperAppSettingsNavigation.Build(AppTabs));
 
@@ -46,7 +44,7 @@ public class SettingsLogsBase : LocalizableComponentBase, IDisposable
 	protected List<ClientLogs> MainLogs = new List<ClientLogs>();
 
 	public void Dispose() {
-		_ = Logger.Process("DISPOSING_ {0}", nameof(SettingsLogs), LogLevel.Information);
+		Logger.Process("DISPOSING_ {0}", nameof(SettingsLogs), LogLevel.Information);
 	}
 
 	protected bool IsDisabled;
