@@ -410,8 +410,9 @@ public class LoginEmbeddedForm : LocalizableComponentBase, IDisposable
 	protected async Task TryRecoverPassword()
 	{
 		RecoveryError = null;
+		RecoverySuccess = null;
 
-		// Offline means no request is sent and no message is shown; RecoveryError was already
+		// Offline means no request is sent and no message is shown; both messages were already
 		// cleared.
 		if (!CascadingState.State.IsOnline) return;
 
@@ -429,8 +430,6 @@ public class LoginEmbeddedForm : LocalizableComponentBase, IDisposable
 			return;
 		}
 
-		// RecoverySuccess is never cleared in this class, so after a later failed attempt the
-		// success alert stays visible alongside the error.
 		RecoverySuccess = Localizer["Recovery email sent with success."];
 	}
 }

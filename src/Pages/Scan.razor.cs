@@ -709,9 +709,9 @@ public class Scan : LocalizableComponentBase
         IsDisabled = true;
 
         // The file is read with a limit of 512000 bytes (500 KiB). A larger picture makes the
-        // stream throw while it is copied, and the error is logged in
+        // stream throw when it is opened, and the error is logged in
         // StartDecodeBarcodeFromStreamAsync.
-        await StartDecodeBarcodeFromStreamAsync(e.ContentType, e.OpenReadStream(512000));
+        await StartDecodeBarcodeFromStreamAsync(e);
 
         // This only clears the flag once decoding has been handed to JavaScript. The result
         // arrives later in QrCodeDecodeResult, which sets and clears the flag again.
@@ -722,16 +722,16 @@ public class Scan : LocalizableComponentBase
     /// Reads an uploaded QR image from its stream, converts it to a base64 data URI
     /// and passes it on to be decoded.
     /// </summary>
-    private async ValueTask StartDecodeBarcodeFromStreamAsync(string contentType, Stream stream)
+    private async ValueTask StartDecodeBarcodeFromStreamAsync(IBrowserFile file)
     {
         try
         {
             await using var ms = new MemoryStream();
-            await stream.CopyToAsync(ms);
+            await file.OpenReadStream(512000).CopyToAsync(ms);
 
             // The data URI has the form "data:image/png;base64,<bytes>". The content type comes
             // from the browser file, which the picker limits to PNG or JPEG.
-            string dataUri = "data:" + contentType + ";base64," + Convert.ToBase64String(ms.ToArray());
+            string dataUri = "data:" + file.ContentType + ";base64," + Convert.ToBase64String(ms.ToArray());
             Status.DecodeBase64QrCode(dataUri);
         }
         catch (Exception ex)
@@ -770,6 +770,7 @@ public class Scan : LocalizableComponentBase
         InvitationForm.InvitationCodeLink = result;
         await FindSharedItem();
         IsDisabled = false;
+        StateHasChanged();
     }
 
     #endregion on QR Code Read result #
@@ -807,7 +808,7 @@ public class Scan : LocalizableComponentBase
                     return;
                 }
 
-                invitationCode = System.Web.HttpUtility.ParseQueryString(uri!.Query)["ic"]
+                invitationCode = System.Web.HttpUtility.ParseQueryString(uri?.Query ?? "")["ic"]
                                   ?? InvitationForm.InvitationCodeLink.Split("invite/")[^1];
             }
             else

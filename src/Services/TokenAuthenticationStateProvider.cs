@@ -143,7 +143,11 @@ public class TokenAuthenticationStateProvider : AuthenticationStateProvider
     {
         try
         {
-            if (!(await GetToken(ct)).TryGetToken(out AccessToken? result))
+            // The provider reports an expired token as not granted, so the stored one is read to
+            // tell it from no token.
+            AccessToken? result = (await GetToken(ct)).TryGetToken(out AccessToken? granted)
+                ? granted : _updatedStorage.GetLocalSync<AccessToken>("Tkn");
+            if (result is null)
             {
                 return _anonymous;
             }

@@ -117,6 +117,7 @@ public static class Endpoints
             if (Invalid(form) is { } invalid) return invalid;
             var me = store.Me(user);
             if (store.Find(form.Username) is { } other && other != me) return Error(409, "This user name is taken.");
+            if (!string.IsNullOrWhiteSpace(form.Email) && !new EmailAddressAttribute().IsValid(form.Email.Trim())) return Error(400, "The email is not valid.");
             me.UserName = form.Username.Trim();
             me.Email = string.IsNullOrWhiteSpace(form.Email) ? null : form.Email.Trim();
             return Results.Ok();
@@ -171,7 +172,7 @@ public static class Endpoints
             if (group is not null && group.OwnerId != me.Id) return Error(403, "Only the owner can change this group.");
             if (group is null && owned.Count >= me.Settings.Limits.General_MaxAllowedGroups)
                 return Error(400, "You've reached the limit of groups.");
-            if (owned.Any(g => g != group && string.Equals(g.Name, form.Name.Trim(), StringComparison.OrdinalIgnoreCase)))
+            if (owned.Any(g => g != group && g.Name == form.Name.Trim()))
                 return Error(409, "You already have a group with this name.");
             var members = form.Users.Select(store.Find).ToList();
             if (members.Contains(null)) return Error(404, "A member of the group was not found.");

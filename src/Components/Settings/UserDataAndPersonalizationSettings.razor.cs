@@ -58,8 +58,9 @@ public class UserDataAndPersonalizationSettings : LocalizableComponentBase
 		try
 		{
 			IsAuthenticated = await AuthService.IsAuthenticated();
+			PrivateCacheData = await UpdatedStorage.GetLocal<PrivateCacheData>("PrivateCacheData");
 			if (IsAuthenticated && PrivateCacheData.UserForm is not null)
-				UserForm = PrivateCacheData.UserForm;
+				UserForm = new() { Username = PrivateCacheData.UserForm.Username, Email = PrivateCacheData.UserForm.Email };
 			// Languages comes from the public cache, so the selector is populated even when the
 			// server cannot be reached.
 			Languages = CascadingState.PublicCache.Languages;
@@ -68,6 +69,25 @@ public class UserDataAndPersonalizationSettings : LocalizableComponentBase
 		{
 			await Logger.ProcessError(e, "UserDataAndPersonalizationSettings.onInitializedAsyncOffline");
 		}
+	}
+
+	/// <summary>
+	/// A signed-in user edits their own settings; a visitor starts from this device's language and theme.
+	/// </summary>
+	protected override async Task OnInitializedAsync()
+	{
+		await onInitializedAsyncOffline();
+		var theme = CascadingState.Theme;
+		UserSettings = IsAuthenticated ? CascadingState.User!.Settings : new ViewUserSettings
+		{
+			LanguageId = CascadingState.PublicCache.CurrentLanguageCode ?? "en", LightThemeIndexColour = theme.LightThemeIndexColour,
+			DarkThemeIndexColour = theme.DarkThemeIndexColour, PreferSystemTheming = theme.PreferSystemTheming, ThemeIsDarkMode = theme.ThemeIsDarkMode,
+		};
+		themeType = UserSettings.PreferSystemTheming ? ThemeType.Auto : UserSettings.ThemeIsDarkMode ? ThemeType.Dark : ThemeType.Light;
+		IsPersistDataOn = CascadingState.PublicCache.IsDataPersisted;
+		IsServicePingOn = CascadingState.PublicCache.IsServicePingOn;
+		IsAdmin = IsAuthenticated && CascadingState.User!.Policies.Contains("isAdmin");
+		IsLoading = false;
 	}
 
 	/// <summary>
@@ -147,7 +167,7 @@ public class UserDataAndPersonalizationSettings : LocalizableComponentBase
 
 			// The form is cached only after the server accepts it. The offline initializer reads
 			// it back from this cache, so it never shows an unsaved edit as if it were saved.
-			PrivateCacheData.UserForm = UserForm;
+			PrivateCacheData.UserForm = new() { Username = UserForm.Username, Email = UserForm.Email };
 			await UpdatedStorage.SetLocal("PrivateCacheData", PrivateCacheData);
 			SUtility.AddResponseSuccess(Snackbar, Localizer["User data updated with success."]);
 		}
@@ -284,6 +304,11 @@ public class UserDataAndPersonalizationSettings : LocalizableComponentBase
 				SUtility.AddResponseError(Snackbar, response);
 				return;
 			}
+
+			// The account is gone, so the session goes too, as the Logout button does it.
+			await DataService.Logout();
+			CascadingState.User = null;
+			CascadingState.RefreshCurrentApps();
 		}
 		catch (Exception e)
 		{
