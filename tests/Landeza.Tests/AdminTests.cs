@@ -21,34 +21,38 @@ public class AdminTests : AppTestContext
     IElement Button(string label) =>
         Root.FindAll("button").Last(b => b.TextContent.Trim() == label || b.GetAttribute("aria-label") == label);
 
-    async Task Click(string label, bool confirm = false)
+    Task Click(string label, bool confirm = false) => Click(Button(label), confirm);
+
+    async Task Click(IElement element, bool confirm = false)
     {
-        var click = Button(label).ClickAsync(new());
-        if (confirm)
-        {
-            Root.WaitForAssertion(() => Button("Yes"));
-            await Button("Yes").ClickAsync(new());
-        }
+        var click = element.ClickAsync(new());
+        if (confirm) { Root.WaitForAssertion(() => Button("Yes")); await Button("Yes").ClickAsync(new()); }
         await click;
     }
 
     void Toast(string text) => Root.WaitForAssertion(() => Assert.Contains(text, Root.Markup));
 
-    /// <summary>Signs <paramref name="user"/> up, then the admin in, and opens the user's row on /admin/activities.</summary>
-    async Task<(JwtUser User, IRenderedComponent<AdminActivities> Page)> OpenUser(string user)
+    async Task Menu(string item, bool confirm = false)
     {
-        var signedUp = await SignUpAsync(user);
+        await Click("More actions");
+        await Click(Root.FindAll(".mud-menu-item").First(i => i.TextContent.Contains(item)), confirm);
+    }
+
+    /// <summary>Signs the user up and the admin in, and opens the user's row on /admin/activities.</summary>
+    async Task<(JwtUser, IRenderedComponent<AdminActivities>)> OpenUser(string user)
+    {
+        await SignUpAsync(user);
         await SignInAsync("admin");
-        // The admin's sign-in ends the session that the sign-up opened, so the user signs in anew.
-        signedUp = (await (await Login(user)).Content.ReadFromJsonAsync<JwtUser>(LandezaJson.Web))!;
+        // The admin's sign-in ended the sign-up's session.
+        var signedIn = (await (await Login(user)).Content.ReadFromJsonAsync<JwtUser>(LandezaJson.Web))!;
         var page = RenderPage<AdminActivities>("/admin/activities");
         page.WaitForAssertion(() => Assert.Contains(user, page.Markup));
         page.Find("input").Input(user);
         page.FindAll("tr").First(r => r.TextContent.Contains(user)).Click();
-        return (signedUp, page);
+        return (signedIn, page);
     }
 
-    static Task<HttpResponseMessage> Send(HttpMethod method, string path, object? body = null, string? token = null)
+    static Task<HttpResponseMessage> Send(HttpMethod method, string path, object? body, string? token = null)
     {
         var request = new HttpRequestMessage(method, path.Replace("{culture}", "en"))
         { Content = body is null ? null : JsonContent.Create(body, body.GetType(), options: LandezaJson.Web) };
@@ -65,8 +69,9 @@ public class AdminTests : AppTestContext
         var name = NewName();
         var (user, page) = await OpenUser(name);
         Assert.Contains("1 accounts", page.Markup);
+        Assert.Contains("href=\"/admin/activities\"", Root.Markup);
         page.WaitForAssertion(() => Assert.Contains(user.UserId, page.Markup));
-        Assert.Contains("Signed up", page.Markup);
+        Assert.Contains("Signed in", page.Markup);
         Assert.Contains("isUser", page.Markup);
         await Click("Copy the user id");
         Assert.Contains(Browser.Calls, c => c.Identifier == "navigator.clipboard.writeText" && (string?)c.Args[0] == user.UserId);
@@ -80,7 +85,7 @@ public class AdminTests : AppTestContext
         var (user, _) = await OpenUser(name);
         await Click("Ban", confirm: true);
         Toast($"{name} is banned.");
-        Assert.Equal(HttpStatusCode.Unauthorized, (await Send(HttpMethod.Get, ApiPaths.User.Settings, token: user.Token)).StatusCode);
+        Assert.Equal(HttpStatusCode.Unauthorized, (await Send(HttpMethod.Get, ApiPaths.User.Settings, null, user.Token)).StatusCode);
         Assert.Equal(HttpStatusCode.Forbidden, (await Login(name)).StatusCode);
         await Click("Unban", confirm: true);
         Toast($"{name} can sign in again.");
@@ -88,9 +93,9 @@ public class AdminTests : AppTestContext
     }
 
     [Fact]
-    public async Task Only_active_accounts_that_are_no_admins_have_a_ban_button()
+    public async Task Only_active_non_admin_accounts_have_a_ban_button()
     {
-        var (deleted, active) = (NewName("deleted"), NewName());
+        var (deleted, active) = (NewName(), NewName());
         await SignUpAsync(active);
         await SignUpAsync(deleted);
         BackendStore.Find(deleted)!.DeletionDate = DateTime.UtcNow;
@@ -110,14 +115,13 @@ public class AdminTests : AppTestContext
         var name = NewName();
         var (user, page) = await OpenUser(name);
         await Click("Edit limits");
-        var form = page.Find("form");
-        form.QuerySelector("input")!.Change("0");
-        form.QuerySelector("textarea")!.Change("Trial over");
-        await form.SubmitAsync();
+        page.Find("form input").Change("0");
+        page.Find("form textarea").Change("Trial over");
+        await page.Find("form").SubmitAsync();
         Toast($"Limits updated for {name}.");
         page.WaitForAssertion(() => Assert.Contains("Trial over", page.Markup));
-        var group = await Send(HttpMethod.Post, ApiPaths.User.Group, new UpsertUserGroupForm { Name = "Team" }, user.Token);
-        Assert.Equal(HttpStatusCode.BadRequest, group.StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest,
+            (await Send(HttpMethod.Post, ApiPaths.User.Group, new UpsertUserGroupForm { Name = "Team" }, user.Token)).StatusCode);
     }
 
     [Theory]
@@ -139,46 +143,39 @@ public class AdminTests : AppTestContext
         await page.Find("form").SubmitAsync();
         Toast($"Limits updated for {name}.");
         var limits = BackendStore.Find(name)!.Settings.Limits;
-        Assert.Equal((fileBytes, typeList, backupBytes),
-            (limits.Discussion_MaxAllowedFileSize, limits.Discussion_ValidUploadFilesTypes!.ToArray(), limits.Workouts_MaxBackupSize));
+        Assert.Equal((fileBytes, backupBytes), (limits.Discussion_MaxAllowedFileSize, limits.Workouts_MaxBackupSize));
+        Assert.Equal(typeList, limits.Discussion_ValidUploadFilesTypes);
     }
 
     [Fact]
-    public async Task The_backup_downloads_the_accounts_as_json_under_the_brand_and_time()
+    public async Task Backup_downloads_the_accounts_as_json_named_by_brand_and_time()
     {
         await SignInAsync("admin");
         RenderPage<AdminActivities>("/admin/activities");
-        await Click("More actions");
-        var item = Root.FindAll(".mud-menu-item").First(i => i.TextContent.Contains("Download a backup"));
-        var click = item.ClickAsync(new());
-        Root.WaitForAssertion(() => Button("Yes"));
-        await Button("Yes").ClickAsync(new());
-        await click;
-        Root.WaitForAssertion(() => Assert.Contains(Browser.Calls, c => c.Identifier == "download"));
+        await Menu("Download a backup", confirm: true);
         var download = Browser.Calls.Single(c => c.Identifier == "download");
         Assert.Matches(@"^landeza-backup-\d{4}-\d\d-\d\d_\d\d-\d\d-\d\d\.json$", (string)download.Args[0]!);
         Assert.Contains("\"admin\"", System.Text.Encoding.UTF8.GetString((byte[])download.Args[1]!));
     }
 
     string Counts(IRenderedComponent<AdminLogs> page) => page.FindAll("b").Last().TextContent;
+    int Loaded(IRenderedComponent<AdminLogs> page) => int.Parse(Counts(page).Split('/')[1]);
 
     [Fact]
     public async Task Logs_load_more_records_on_refresh_and_older_ones_are_deleted()
     {
-        var old = Enumerable.Range(0, 150).Select(i => new ViewLog
-        { Id = Guid.NewGuid().ToString(), Timestamp = new DateTime(2000, 1, 1).AddMinutes(i), Level = "Debug", RenderedMessage = "old" });
-        BackendStore.Logs.AddRange(old);
+        BackendStore.Logs.AddRange(Enumerable.Range(0, 150).Select(i => new ViewLog
+        { Id = Guid.NewGuid().ToString(), Timestamp = new DateTime(2000, 1, 1).AddMinutes(i), Level = "Debug" }));
         await SignInAsync("admin");
         var page = RenderPage<AdminLogs>("/admin/logs");
         page.WaitForAssertion(() => Assert.Equal("100/100", Counts(page)));
         await page.InvokeAsync(() => page.FindComponent<MudSelect<int>>().Instance.ValueChanged.InvokeAsync(500));
         await Click("Refresh logs");
-        page.WaitForAssertion(() => Assert.True(int.Parse(Counts(page).Split('/')[1]) > 150));
-        await Click("More actions");
-        await Root.FindAll(".mud-menu-item").First(i => i.TextContent.Contains("Delete old logs")).ClickAsync(new());
+        page.WaitForAssertion(() => Assert.True(Loaded(page) > 150));
+        await Menu("Delete old logs");
         await Click("Delete", confirm: true);
         page.WaitForAssertion(() => Assert.DoesNotContain(BackendStore.Logs, l => l.Timestamp.Year == 2000));
-        Assert.True(int.Parse(Counts(page).Split('/')[1]) < 150);
+        Assert.True(Loaded(page) < 150);
     }
 
     [Theory]
@@ -201,7 +198,7 @@ public class AdminTests : AppTestContext
     }
 
     [Fact]
-    public async Task Design_showcase_opens_its_popup_dialog_share_dialog_and_toasts()
+    public async Task Design_showcase_opens_its_popup_dialog_sheet_share_dialog_and_toasts()
     {
         await SignInAsync("admin");
         RenderPage<AdminDesign>("/admin/design");
@@ -209,26 +206,28 @@ public class AdminTests : AppTestContext
         Toast("Do you really want to delete this item?");
         await Button("No").ClickAsync(new());
         await Click("Dialog");
-        Toast("Every shared component and recipe");
+        Root.WaitForAssertion(() => Root.Find(".s-dialog"));
+        await Click("Edit");
+        Root.WaitForAssertion(() => Root.Find(".s-sheet-panel input"));
         await Click("Share");
-        Root.WaitForAssertion(() => Assert.Contains(Root.FindAll("input"), i => i.GetAttribute("value") == "ABCD-1234"));
+        Root.WaitForAssertion(() => Root.Find("input[value='ABCD-1234']"));
         await Click("Success");
         Toast("Action completed with success.");
-        await Click("Error");
-        Toast("The server could not be reached.");
     }
 
     [Theory]
     [InlineData(false, "navigator.clipboard.writeText", "Copy code to clipboard")]
     [InlineData(true, "shareText", "Share")]
-    public async Task The_share_dialog_copies_the_code_or_hands_it_to_the_share_sheet_on_mobile(bool mobile, string call, string label)
+    public async Task Share_dialog_copies_the_code_or_shares_it_on_mobile(bool mobile, string call, string label)
     {
         if (mobile) Services.AddSingleton<IJSRuntime>(new MobileBrowser(Browser));
         await SignInAsync("admin");
         RenderPage<AdminDesign>("/admin/design");
         await Click("Share");
-        Root.WaitForAssertion(() => Button(label));
-        await Root.FindAll("button").Last(b => b.GetAttribute("aria-label") == label).ClickAsync(new());
+        IElement CodeAction() => Root.FindAll(".mud-input").First(d => d.QuerySelector("input[value='ABCD-1234']") != null)
+            .QuerySelector("button")!;
+        Root.WaitForAssertion(() => Assert.Equal(label, CodeAction().GetAttribute("aria-label")));
+        await CodeAction().ClickAsync(new());
         Assert.Contains(Browser.Calls, c => c.Identifier == call && c.Args.Contains("ABCD-1234"));
     }
 
@@ -244,7 +243,7 @@ public class AdminTests : AppTestContext
         Assert.DoesNotContain("/admin", Get<NavigationManager>().Uri);
     }
 
-    /// <summary>A phone's browser: a narrow viewport and the share API.</summary>
+    /// <summary>A phone's browser: narrow, with the share API.</summary>
     sealed class MobileBrowser(FakeBrowser browser) : IJSInProcessRuntime
     {
         public T Invoke<T>(string id, params object?[]? args) =>

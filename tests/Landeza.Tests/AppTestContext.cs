@@ -229,6 +229,8 @@ public class FakeBrowser : IJSInProcessRuntime, IJSObjectReference
     public Dictionary<string, string> LocalStorage { get; } = [];
     public Dictionary<string, (string KeyPath, bool Auto, SortedDictionary<string, (JsonNode Key, JsonNode Value)> Rows)> Stores { get; } = [];
     public List<(string Identifier, object?[] Args)> Calls { get; } = [];
+    // An auto-increment store's next key passes the highest ever used, also after deletes and clears.
+    readonly Dictionary<string, double> keyGenerators = [];
     /// <summary>Answers a test sets for other calls (e.g. a JS module's functions), by identifier.</summary>
     public Dictionary<string, Func<object?[], object?>> Answers { get; } = [];
 
@@ -259,14 +261,15 @@ public class FakeBrowser : IJSInProcessRuntime, IJSObjectReference
                 foreach (var (name, options) in JsonSerializer.SerializeToNode(args[2])!.AsObject())
                     Stores.TryAdd($"{Arg(0)}/{name}", ((string)options!["keyPath"]!, (bool)options["autoIncrement"]!, new()));
                 return null;
-            case "run": return Run(Stores[$"{Arg(0)}/{Arg(1)}"], Arg(2), args[3] is string json ? JsonNode.Parse(json) : null);
+            case "run": return Run($"{Arg(0)}/{Arg(1)}", Arg(2), args[3] is string json ? JsonNode.Parse(json) : null);
             default: return Answers.TryGetValue(id, out var answer) ? answer(args) : null;
         }
     }
 
     /// <summary>One IndexedDB operation as dexie.js runs it; the answer is the JSON of the request's result.</summary>
-    static string Run((string KeyPath, bool Auto, SortedDictionary<string, (JsonNode Key, JsonNode Value)> Rows) store, string operation, JsonNode? arg)
+    string Run(string storeName, string operation, JsonNode? arg)
     {
+        var store = Stores[storeName];
         // IndexedDB orders numbers before strings.
         static string Order(JsonNode key) => key.GetValueKind() == JsonValueKind.Number
             ? "n" + key.GetValue<double>().ToString("00000000000000000000.####", CultureInfo.InvariantCulture) : "s" + key.ToJsonString();
@@ -274,8 +277,9 @@ public class FakeBrowser : IJSInProcessRuntime, IJSObjectReference
         {
             var key = value[store.KeyPath];
             if (store.Auto && (key is null || key.GetValueKind() is JsonValueKind.Number && key.GetValue<double>() == 0))
-                value[store.KeyPath] = key = store.Rows.Values.Select(r => r.Key).Where(k => k.GetValueKind() == JsonValueKind.Number)
-                    .Select(k => k.GetValue<double>()).DefaultIfEmpty(0).Max() + 1;
+                value[store.KeyPath] = key = keyGenerators[storeName] = keyGenerators.GetValueOrDefault(storeName) + 1;
+            else if (store.Auto && key!.GetValueKind() == JsonValueKind.Number)
+                keyGenerators[storeName] = Math.Max(keyGenerators.GetValueOrDefault(storeName), key.GetValue<double>());
             if (add && store.Rows.ContainsKey(Order(key!)))
                 throw new JSException("ConstraintError: Key already exists in the object store.");
             store.Rows[Order(key!)] = (key!.DeepClone(), value.DeepClone());

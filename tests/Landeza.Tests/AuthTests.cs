@@ -90,6 +90,7 @@ public class AuthTests : AppTestContext
     {
         await SignInAsync(NewName());
         var token = Storage.GetLocalSync<AccessToken>("Tkn")!.Value;
+        await Storage.SetAll("UserGroups", new[] { new ViewUserGroup { Id = Guid.NewGuid() } });
         var page = RenderPage<SettingsGeneral>("/settings/main");
 
         page.WaitForAssertion(() => Assert.Single(page.FindAll("button"), b => b.TextContent.Contains("Logout")));
@@ -99,6 +100,7 @@ public class AuthTests : AppTestContext
         Assert.Contains("anonymous", Nav);
         Assert.False(await Get<IAuthenticationService>().IsAuthenticated());
         Assert.Null(Storage.GetLocalSync<JwtUser>("AuthData"));
+        Assert.Empty((await Storage.GetAll<ViewUserGroup>("UserGroups"))!);
         Assert.Null(BackendStore.ByToken(token));
     }
 

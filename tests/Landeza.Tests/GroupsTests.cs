@@ -5,6 +5,7 @@ using Landeza.Client.SharedComponents.Services;
 using Landeza.Client.SharedComponents.Shared;
 using Landeza.Shared.User;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
 
 namespace Landeza.Tests;
 
@@ -75,22 +76,18 @@ public class GroupsTests : AppTestContext
         Button("Add group").Click();
         page.Find("#AddDiscussionFormTitle").Change("Friends");
         page.Find("#UsernameSearch").Change($"{m[1]}, {m[2]}");
-        page.Find("#UsernameSearch").KeyDown("Enter");
+        await page.Find("#UsernameSearch").KeyDownAsync(new KeyboardEventArgs { Key = "Enter" });
         page.WaitForAssertion(() => Assert.Equal(2, page.FindAll("button[aria-label='Remove user']").Count));
-        File.AppendAllText("/tmp/g-log.txt", string.Join(",", m) + " before rm: " + string.Join(",", page.FindComponent<UpsertMyGroup>().Instance.Form.Users) + " " + page.FindComponent<UpsertMyGroup>().Instance.GetHashCode() + " " + string.Join(",", page.FindComponent<UpsertMyGroup>().Instance.AllUsers.Select(u => u.UserName + u.IsSelected)) + "\n");
         page.FindAll("button[aria-label='Remove user']")[1].Click();
-        File.AppendAllText("/tmp/g-log.txt", "after rm: " + string.Join(",", page.FindComponent<UpsertMyGroup>().Instance.Form.Users) + " " + page.FindComponent<UpsertMyGroup>().Instance.GetHashCode() + " " + string.Join(",", page.FindComponent<UpsertMyGroup>().Instance.AllUsers.Select(u => u.UserName + u.IsSelected)) + "\n");
         page.FindAll("input[type=checkbox]").Single(c => c.ParentElement!.ParentElement!.TextContent.Contains(m[0])).Change(true);
-        File.AppendAllText("/tmp/g-log.txt", "after tick: " + string.Join(",", page.FindComponent<UpsertMyGroup>().Instance.Form.Users) + " " + page.FindComponent<UpsertMyGroup>().Instance.GetHashCode() + " " + string.Join(",", page.FindComponent<UpsertMyGroup>().Instance.AllUsers.Select(u => u.UserName + u.IsSelected)) + "\n");
-        page.Find("form").Submit();
-        File.AppendAllText("/tmp/g-log.txt", "after submit: " + ServerGroups().Count + "\n");
+        await page.Find("form").SubmitAsync();
         page.WaitForAssertion(() => Assert.Contains("Friends", Cards(page)));
-        Assert.Equal([m[0], m[1]], ServerGroups().Single(g => g.Name == "Friends").MemberIds.Select(id => BackendStore.FindById(id)!.UserName).Order());
+        Assert.Equal(new[] { m[0], m[1] }.Order(), ServerGroups().Single(g => g.Name == "Friends").MemberIds.Select(id => BackendStore.FindById(id)!.UserName).Order());
 
         page.FindAll("button[aria-label='Edit group']")[Cards(page).ToList().IndexOf("Friends")].Click();
         page.Find("#AddDiscussionFormTitle").Change("Best friends");
         page.FindAll("input[type=checkbox]").Single(c => c.ParentElement!.ParentElement!.TextContent.Contains(m[0])).Change(false);
-        page.Find("form").Submit();
+        await page.Find("form").SubmitAsync();
         page.WaitForAssertion(() => Assert.Equal(["Best friends", "Old"], Cards(page).Order()));
         Assert.Equal([m[1]], ServerGroups().Single(g => g.Name == "Best friends").MemberIds.Select(id => BackendStore.FindById(id)!.UserName));
     }
@@ -101,13 +98,13 @@ public class GroupsTests : AppTestContext
         await SignedInWith(("Old", []));
         var page = Page();
         Button("Add group").Click();
-        page.Find("form").Submit();
+        await page.Find("form").SubmitAsync();
         page.WaitForAssertion(() => Assert.Contains("The Group name field is required.", page.Markup));
         page.Find("#AddDiscussionFormTitle").Change("Old");
-        page.Find("form").Submit();
+        await page.Find("form").SubmitAsync();
         page.WaitForAssertion(() => Assert.Contains("A group named 'Old' already exists.", page.Markup));
         page.Find("#UsernameSearch").Change("nobody-here");
-        page.Find("#UsernameSearch").KeyDown("Enter");
+        await page.Find("#UsernameSearch").KeyDownAsync(new KeyboardEventArgs { Key = "Enter" });
         page.WaitForAssertion(() => Assert.Contains("Username 'nobody-here' not found.", page.Markup));
         Assert.Single(ServerGroups());
     }
@@ -126,7 +123,7 @@ public class GroupsTests : AppTestContext
     }
 
     [Theory]
-    [InlineData("", "team", "Team A,Team B")]
+    [InlineData("", "Team", "Team A,Team B")]
     [InlineData("", "team a; OTHER", "Other,Team A")]
     [InlineData("m0", "", "Other,Team A")]
     [InlineData("m1;zzz", "", "Other,Team B")]

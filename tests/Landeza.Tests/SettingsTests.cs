@@ -38,10 +38,10 @@ public class SettingsTests : AppTestContext
     static Task Theme(IRenderedComponent<SettingsGeneral> page, ThemeType type) =>
         page.InvokeAsync(() => page.FindComponent<MudToggleGroup<ThemeType>>().Instance.ValueChanged.InvokeAsync(type));
 
-    void Submit(string field, params (string Id, string Value)[] values)
+    void Submit(params (string Id, string Value)[] values)
     {
         foreach (var (id, value) in values) Root.Find(id).Change(value);
-        Root.Find(field).Closest("form")!.Submit();
+        Root.Find(values[0].Id).Closest("form")!.Submit();
     }
 
     [Fact]
@@ -106,7 +106,7 @@ public class SettingsTests : AppTestContext
         await Settings();
         var account = Server;
         var wanted = name == "new" ? NewName() : taken;
-        Submit("#UserFormUsername", ("#UserFormUsername", wanted), ("#UserFormEmail", email));
+        Submit(("#UserFormUsername", wanted), ("#UserFormEmail", email));
 
         Root.WaitForAssertion(() => Assert.Contains(message, Root.Markup));
         Assert.Equal(name == "new" && email != "not-an-email", account.UserName == wanted && account.Email == email);
@@ -120,7 +120,7 @@ public class SettingsTests : AppTestContext
     public async Task The_password_changes_with_the_current_one_and_works_at_the_next_login(string current, string next, string message)
     {
         await Settings();
-        Submit("#UserFormCurrentPassword", ("#UserFormCurrentPassword", current), ("#UserFormNewPassword", next), ("#UserFormRepeatNewPassword", next));
+        Submit(("#UserFormCurrentPassword", current), ("#UserFormNewPassword", next), ("#UserFormRepeatNewPassword", next));
 
         Root.WaitForAssertion(() => Assert.Contains(message, Root.Markup));
         var login = await Get<IAuthenticationService>().Login(new LoginForm { Username = me, Password = next });
@@ -187,7 +187,7 @@ public class SettingsTests : AppTestContext
         page.WaitForAssertion(() => Assert.Contains("backend down", page.Markup));
 
         await Get<ILoggingService>().ProcessError("still down", "DataService.GetLanguages");
-        Button("Reload").Click();
+        Button("Reload logs").Click();
         page.WaitForAssertion(() => Assert.Contains("DataService.GetLanguages", page.Markup));
     }
 

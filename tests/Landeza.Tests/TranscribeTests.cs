@@ -36,8 +36,9 @@ public class TranscribeTests : AppTestContext
         return page.FindComponent<TranscribeAndTransformForm>();
     }
 
+    // Timers and HTTP answers re-render from other threads, so a lookup is retried until the render settles.
     static void Click(IRenderedComponent<TranscribeAndTransformForm> form, string label) =>
-        form.FindAll("button").First(b => b.TextContent.Trim() == label).Click();
+        form.WaitForAssertion(() => form.FindAll("button").First(b => b.TextContent.Trim() == label).Click());
 
     [Fact]
     public async Task An_admin_records_pauses_resumes_stops_and_gets_the_transcription_back_editable()
@@ -54,7 +55,7 @@ public class TranscribeTests : AppTestContext
         Assert.Equal(["start", "pause", "resume", "stop", "process", "attachPlayback"],
             Browser.Calls.Select(c => c.Identifier).Where(i => i is "start" or "pause" or "resume" or "stop" or "process" or "attachPlayback"));
         form.Find("textarea").Input("A recording, edited.");
-        Assert.Equal("A recording, edited.", form.Find("textarea").GetAttribute("value"));
+        form.WaitForAssertion(() => Assert.Equal("A recording, edited.", form.Find("textarea").GetAttribute("value")));
     }
 
     [Fact]
