@@ -149,8 +149,8 @@ public class MyGroupsBase : LocalizableComponentBase, IDisposable
             var hasMultipleGroups = hasGroupsToSearch ? SUtility.IsList(SearchGroup!) : false;
 
             // Distinct runs before lowercasing, so "Ann" and "ann" both stay in the list as "ann".
-            var users = hasMultipleUsers ? SUtility.SplitList(SearchUser!).Distinct().Select(u => u.ToLower()).ToList() : new List<string>();
-            var groups = hasMultipleGroups ? SUtility.SplitList(SearchGroup!).Distinct().Select(g => g.ToLower()).ToList() : new List<string>();
+            var users = hasUsersToSearch ? SUtility.SplitList(SearchUser!).Distinct().Select(u => u.ToLower()).ToList() : new List<string>();
+            var groups = hasGroupsToSearch ? SUtility.SplitList(SearchGroup!).Distinct().Select(g => g.ToLower()).ToList() : new List<string>();
 
             TempMyGroups = MyGroups.Where(ug =>
             {
@@ -172,7 +172,7 @@ public class MyGroupsBase : LocalizableComponentBase, IDisposable
                 {
                     // A single group term is a substring match against the lowercased group name.
                     if(!hasMultipleGroups)
-                        return ug!.Name.ToLower().Contains(SearchGroup!);
+                        return ug!.Name.ToLower().Contains(SearchGroup!.ToLower());
                     else
                         return groups.Contains(ug!.Name.ToLower());
                 }
