@@ -1,32 +1,38 @@
+using System.Resources;
+
 namespace Landeza.Shared.Resources;
 
-// Texts that DataAnnotations attributes look up by name (ErrorMessageResourceType /
-// Display.ResourceType), in English. The classes are also the type arguments of the app's
-// IStringLocalizer<T>.
+// Texts in Resources/<class>.resx. DataAnnotations attributes read the static properties by name
+// (ErrorMessageResourceType / Display.ResourceType); the classes are also the type arguments of
+// the app's IStringLocalizer<T>, which reads the same .resx.
 
 public class ErrorsResource
 {
-    public static string Required => "The {0} field is required.";
-    public static string Range => "The {0} field must be between {1} and {2}.";
-    public static string InvalidPassword => "The password needs 7 to 128 characters, an upper-case and a lower-case letter, and no spaces.";
-    public static string PasswordsDiffer => "The passwords do not match.";
-    public static string UsernameOrEmailRequired => "Enter the username or the email.";
+    public static ResourceManager ResourceManager { get; } = new(typeof(ErrorsResource).FullName!, typeof(ErrorsResource).Assembly);
+
+    public static string Required => ResourceManager.GetString(nameof(Required))!;
+    public static string Range => ResourceManager.GetString(nameof(Range))!;
+    public static string InvalidPassword => ResourceManager.GetString(nameof(InvalidPassword))!;
+    public static string PasswordsDiffer => ResourceManager.GetString(nameof(PasswordsDiffer))!;
+    public static string UsernameOrEmailRequired => ResourceManager.GetString(nameof(UsernameOrEmailRequired))!;
 }
 
 public class FieldsNameResource
 {
-    public static string Username => "Username";
-    public static string Email => "Email";
-    public static string Password => "Password";
-    public static string OldPassword => "Current password";
-    public static string NewPassword => "New password";
-    public static string RepeatedPassword => "New password confirmation";
-    public static string RecoveryCode => "Recovery code";
-    public static string LanguageId => "Language";
-    public static string SearchText => "Search";
-    public static string InvitationCodeLink => "Invitation code or link";
-    public static string GroupName => "Group name";
-    public static string ChangeReason => "Reason for the change";
+    public static ResourceManager ResourceManager { get; } = new(typeof(FieldsNameResource).FullName!, typeof(FieldsNameResource).Assembly);
+
+    public static string Username => ResourceManager.GetString(nameof(Username))!;
+    public static string Email => ResourceManager.GetString(nameof(Email))!;
+    public static string Password => ResourceManager.GetString(nameof(Password))!;
+    public static string OldPassword => ResourceManager.GetString(nameof(OldPassword))!;
+    public static string NewPassword => ResourceManager.GetString(nameof(NewPassword))!;
+    public static string RepeatedPassword => ResourceManager.GetString(nameof(RepeatedPassword))!;
+    public static string RecoveryCode => ResourceManager.GetString(nameof(RecoveryCode))!;
+    public static string LanguageId => ResourceManager.GetString(nameof(LanguageId))!;
+    public static string SearchText => ResourceManager.GetString(nameof(SearchText))!;
+    public static string InvitationCodeLink => ResourceManager.GetString(nameof(InvitationCodeLink))!;
+    public static string GroupName => ResourceManager.GetString(nameof(GroupName))!;
+    public static string ChangeReason => ResourceManager.GetString(nameof(ChangeReason))!;
 }
 
 public class CommonResource;

@@ -25,6 +25,9 @@ namespace Landeza.Client.SharedComponents.Pages;
 public class Login : LoginBase
 {
 	[Inject] private IAppShell AppShell { get; set; } = default!;
+	// The form models outlive a render, so a re-render (a late answer, a cascaded state) keeps what was typed.
+	private readonly LoginForm loginForm = new();
+	private readonly PasswordRecoveryForm passwordRecoveryForm = new();
 
 	/// <inheritdoc />
 	protected override void BuildRenderTree(RenderTreeBuilder __builder) {
@@ -40,8 +43,7 @@ public class Login : LoginBase
 			// including in its query, shows the recovery form.
 			if (Navigation.Uri.Contains("/recover-password")) {
 				__.OpenComponent<LoginEmbeddedForm>(6);
-				// A fresh form model is created on every render of this fragment.
-				__.AddComponentParameter(7, "PasswordRecoveryForm", new PasswordRecoveryForm());
+				__.AddComponentParameter(7, "PasswordRecoveryForm", passwordRecoveryForm);
 				__.AddComponentParameter(8, "IsRegistrationFormOpen", false);
 				__.CloseComponent();
 
@@ -49,7 +51,7 @@ public class Login : LoginBase
 			}
 
 			__.OpenComponent<LoginEmbeddedForm>(9);
-			__.AddComponentParameter(10, "LoginSignupForm", new LoginForm());
+			__.AddComponentParameter(10, "LoginSignupForm", loginForm);
 			// Every route except recovery opens with the login/sign-up form and registration
 			// enabled.
 			__.AddComponentParameter(11, "IsRegistrationFormOpen", true);

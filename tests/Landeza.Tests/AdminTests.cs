@@ -47,8 +47,11 @@ public class AdminTests : AppTestContext
         var signedIn = (await (await Login(user)).Content.ReadFromJsonAsync<JwtUser>(LandezaJson.Web))!;
         var page = RenderPage<AdminActivities>("/admin/activities");
         page.WaitForAssertion(() => Assert.Contains(user, page.Markup));
-        page.Find("input").Input(user);
-        page.FindAll("tr").First(r => r.TextContent.Contains(user)).Click();
+        Act(() =>
+        {
+            page.Find("input").Input(user);
+            page.FindAll("tr").First(r => r.TextContent.Contains(user)).Click();
+        });
         return (signedIn, page);
     }
 
@@ -164,8 +167,12 @@ public class AdminTests : AppTestContext
     [Fact]
     public async Task Logs_load_more_records_on_refresh_and_older_ones_are_deleted()
     {
+        // Only this test's logs: the other tests' requests are logged in the same store.
+        await BackendStore.Gate.WaitAsync();
+        BackendStore.Logs.Clear();
         BackendStore.Logs.AddRange(Enumerable.Range(0, 150).Select(i => new ViewLog
         { Id = Guid.NewGuid().ToString(), Timestamp = new DateTime(2000, 1, 1).AddMinutes(i), Level = "Debug" }));
+        BackendStore.Gate.Release();
         await SignInAsync("admin");
         var page = RenderPage<AdminLogs>("/admin/logs");
         page.WaitForAssertion(() => Assert.Equal("100/100", Counts(page)));
@@ -175,7 +182,7 @@ public class AdminTests : AppTestContext
         await Menu("Delete old logs");
         await Click("Delete", confirm: true);
         page.WaitForAssertion(() => Assert.DoesNotContain(BackendStore.Logs, l => l.Timestamp.Year == 2000));
-        Assert.True(Loaded(page) < 150);
+        page.WaitForAssertion(() => Assert.True(Loaded(page) < 150));
     }
 
     [Theory]

@@ -8,7 +8,6 @@ using Append.Blazor.Notifications;
 using Blazored.LocalStorage;
 using BlazorDexie.JsModule;
 using Bunit;
-using Bunit.Rendering;
 using Landeza.Client.SharedComponents.Components;
 using Landeza.Client.SharedComponents.Extension;
 using Landeza.Client.SharedComponents.Helpers;
@@ -163,15 +162,10 @@ public class AppTestContext : BunitContext
     public IRenderedComponent<CascadingState> Root { get; private set; } = null!;
 
     /// <summary>
-    /// Dispatches UI events, again if a render from the page's own async work (a late backend answer) replaced their
-    /// handlers between finding an element and firing its event.
+    /// Finds elements and dispatches UI events on the renderer's dispatcher, so a render from the page's own async work
+    /// (a late backend answer) can neither replace their handlers in between nor hold the events back past the call.
     /// </summary>
-    public static void Act(Action events)
-    {
-        for (var attempt = 1; ; attempt++)
-            try { events(); return; }
-            catch (UnknownEventHandlerIdException) when (attempt < 5) { Thread.Sleep(50); }
-    }
+    public void Act(Action events) => Renderer.Dispatcher.InvokeAsync(events).GetAwaiter().GetResult();
 
     public T Get<T>() where T : notnull => Services.GetRequiredService<T>();
 
@@ -228,21 +222,20 @@ public class FakeBrowser : IJSInProcessRuntime, IJSObjectReference
 {
     public Dictionary<string, string> LocalStorage { get; } = [];
     public Dictionary<string, (string KeyPath, bool Auto, SortedDictionary<string, (JsonNode Key, JsonNode Value)> Rows)> Stores { get; } = [];
-    public List<(string Identifier, object?[] Args)> Calls { get; } = [];
+    readonly List<(string Identifier, object?[] Args)> calls = [];
+    /// <summary>A copy of the calls so far: the page's async work goes on calling while a test looks.</summary>
+    public (string Identifier, object?[] Args)[] Calls { get { lock (calls) return [.. calls]; } }
     // An auto-increment store's next key passes the highest ever used, also after deletes and clears.
     readonly Dictionary<string, double> keyGenerators = [];
     /// <summary>Answers a test sets for other calls (e.g. a JS module's functions), by identifier.</summary>
     public Dictionary<string, Func<object?[], object?>> Answers { get; } = [];
 
-    public bool Called(string identifier)
-    {
-        lock (Calls) return Calls.Any(c => c.Identifier == identifier);
-    }
+    public bool Called(string identifier) => Calls.Any(c => c.Identifier == identifier);
 
     object? Call(string id, object?[]? args)
     {
         args ??= [];
-        lock (Calls) Calls.Add((id, args));
+        lock (calls) calls.Add((id, args));
         string Arg(int i) => args[i]?.ToString() ?? "";
         switch (id)
         {

@@ -20,7 +20,7 @@ public class AuthTests : AppTestContext
     string Path => new Uri(Get<NavigationManager>().Uri).PathAndQuery;
     string Nav => Root.FindComponent<NavBar>().Markup;
 
-    static void Submit(IRenderedComponent<Login> page, string user, string password) => Act(() =>
+    void Submit(IRenderedComponent<Login> page, string user, string password) => Act(() =>
     {
         page.Find("#username").Change(user);
         page.Find("#password").Change(password);

@@ -19,7 +19,8 @@ public class GroupsTests : AppTestContext
     static async Task<string[]> Accounts(int count)
     {
         await using var elsewhere = new AppTestContext();
-        var names = Enumerable.Range(0, count).Select(_ => NewName("m")).ToArray();
+        // "u" and hex digits: a name never holds the placeholders m0 and m1 that the search tests replace.
+        var names = Enumerable.Range(0, count).Select(_ => NewName("u")).ToArray();
         foreach (var name in names) await elsewhere.SignUpAsync(name);
         return names;
     }

@@ -96,7 +96,7 @@ public class ScanTests : AppTestContext
                 b.CloseComponent();
             })));
         root.WaitForAssertion(() => Assert.Contains("Unknown invitation code", root.Markup));
-        Assert.Contains("InvitationCode: XYZ9", root.Markup);
+        Assert.Contains("Invitation code: XYZ9", root.Markup);
         Assert.Single(root.FindComponents<EmptyMainLayout>());
         Assert.Empty(root.FindComponents<SuperAppMainLayout>());
     }

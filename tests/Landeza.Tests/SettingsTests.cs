@@ -54,6 +54,7 @@ public class SettingsTests : AppTestContext
         Root.FindAll(".mud-expand-panel-header").First(h => h.TextContent.Contains("Account info:")).Click();
         page.WaitForAssertion(() => Assert.Contains("<li class=\"tag\">isUser</li>", page.Markup));
         Assert.Contains("10", page.Find("ul.s-kv").TextContent);
+        Assert.Contains("Prefer system theming", page.Markup); // the resource text, not its key
 
         Server.Settings.Limits.General_MaxAllowedGroups = 3;
         Button("Refresh limits").Click();

@@ -24,14 +24,14 @@ namespace Landeza.Client.SharedComponents.Models.LogsModels
         public string ErrorMessage()
         {
             // The inner-exception line is added only when that message is present; otherwise every
-            // field falls back to "N/A", even with no Exception.
+            // field falls back to "N/A", and an entry with no Exception shows its WarningMessage.
             if(Exception?.InnerExceptionMessage != null) 
             { 
             return $"<b>Type</b>: {Exception.Type ?? "N/A"} <b>HelpLink</b>: {Exception.HelpLink ?? "N/A"} <b>HResult</b>: {Exception.HResult ?? "N/A"}<br>\n<b>Source</b>: {Exception.Source ?? "N/A"} <br><b>StackTrace</b>: {Exception.StackTrace ?? "N/A"} <br><b>MemberName</b>: {Exception.TargetSiteName ?? "N/A"}<br>\n<b>Message</b>: {Exception.Message ?? "N/A"}<br>\n<b>InnerExceptionMessage</b>:{Exception.InnerExceptionMessage ?? "N/A"}";
         
             }else
         
-            return $"<b>Type</b>: {Exception?.Type ?? "N/A"} <b>HelpLink</b>: {Exception?.HelpLink ?? "N/A"} <b>HResult</b>: {Exception?.HResult ?? "N/A"}<br>\n<b>Source</b>: {Exception?.Source ?? "N/A"} <br><b>StackTrace</b>: {Exception?.StackTrace ?? "N/A"} <br><b>MemberName</b>: {Exception?.TargetSiteName ?? "N/A"}<br>\n<b>Message</b>: {Exception?.Message ?? "N/A"}";
+            return $"<b>Type</b>: {Exception?.Type ?? "N/A"} <b>HelpLink</b>: {Exception?.HelpLink ?? "N/A"} <b>HResult</b>: {Exception?.HResult ?? "N/A"}<br>\n<b>Source</b>: {Exception?.Source ?? "N/A"} <br><b>StackTrace</b>: {Exception?.StackTrace ?? "N/A"} <br><b>MemberName</b>: {Exception?.TargetSiteName ?? "N/A"}<br>\n<b>Message</b>: {Exception?.Message ?? WarningMessage ?? "N/A"}";
         }
     }
 }
