@@ -413,9 +413,6 @@ namespace Landeza.Client.SharedComponents.Components.Inputs
             _uploadMs = 0;
             _paused = false;
 
-            _state = FormState.Processing;
-            StateHasChanged();
-
             try
             {
                 await EnsureModule();
@@ -426,6 +423,9 @@ namespace Landeza.Client.SharedComponents.Components.Inputs
                 using MemoryStream ms = new();
                 await stream.CopyToAsync(ms);
                 byte[] bytes = ms.ToArray();
+                // Only now: the Processing view removes the file input the stream reads from.
+                _state = FormState.Processing;
+                StateHasChanged();
                 StopResult? stop = await _module!.InvokeAsync<StopResult>("loadBlob", bytes, file.ContentType);
                 _stop = stop;
                 if (_stop is null || _stop.OriginalBytes == 0)
