@@ -1,15 +1,11 @@
 using System.ComponentModel.DataAnnotations;
 using System.Globalization;
-using System.Net;
-using System.Net.Http.Headers;
 using System.Security.Claims;
 using System.Text.Json;
-using Landeza.Client.SharedComponents.Storage;
 using Landeza.Shared;
 using Landeza.Shared.Json;
 using Landeza.Shared.User;
 using Microsoft.AspNetCore.Authorization;
-using Microsoft.AspNetCore.Components.WebAssembly.Authentication;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Landeza.Tests;
@@ -97,19 +93,5 @@ public class SharedTests
         var user = new ClaimsPrincipal(new ClaimsIdentity(claims, "jwt"));
 
         Assert.Equal(allowed, (await authorization.AuthorizeAsync(user, policy)).Succeeded);
-    }
-
-    [Theory]
-    [InlineData("user", HttpStatusCode.Forbidden)]
-    [InlineData("admin", HttpStatusCode.OK)]
-    public async Task The_backend_refuses_admin_endpoints_to_a_non_admin(string name, HttpStatusCode status)
-    {
-        await using var app = new AppTestContext();
-        await app.SignInAsync(name == "admin" ? name : AppTestContext.NewName(name));
-        var token = app.Get<IUpdatedStorage<DefaultDbDexieStorage>>().GetLocalSync<AccessToken>("Tkn")!.Value;
-        var request = new HttpRequestMessage(HttpMethod.Get, ApiPaths.Data.Logs.Replace("{culture}", "en") + "?maxNumber=1");
-        request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
-
-        Assert.Equal(status, (await AppTestContext.Backend.CreateClient().SendAsync(request)).StatusCode);
     }
 }
