@@ -132,6 +132,7 @@ public static class LandezaJson
 [JsonSerializable(typeof(LogsFilter))]
 [JsonSerializable(typeof(List<LogType>))]
 [JsonSerializable(typeof(IReadOnlyList<LogType>))]
+[JsonSerializable(typeof(object))]
 [JsonSerializable(typeof(bool))]
 [JsonSerializable(typeof(string))]
 internal partial class SharedJsonContext : JsonSerializerContext;
