@@ -130,6 +130,8 @@ __builder3.AddComponentParameter(39, "autocomplete", "off");
 __builder3.AddComponentParameter(40, "id", "UsernameSearch");
 __builder3.AddComponentParameter(41, "Label", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>((Localizer["Usernames to search and add"])));
 __builder3.AddComponentParameter(42, "HelperText", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>((Localizer["if found, will be added"])));
+// Immediate: the text reaches SearchText as it is typed, so Enter searches what the field shows.
+__builder3.AddComponentParameter(43, "Immediate", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
 __builder3.AddComponentParameter(43, "OnKeyDown", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<Microsoft.AspNetCore.Components.Web.KeyboardEventArgs>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.KeyboardEventArgs>(this, new System.Func<Microsoft.AspNetCore.Components.Web.KeyboardEventArgs, System.Threading.Tasks.Task>(OnUserSearchKeyPress))));
 __builder3.AddComponentParameter(44, "Variant", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<MudBlazor.Variant>(MudC.InputVariant));
 __builder3.AddComponentParameter(45, "Margin", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<MudBlazor.Margin>(MudC.InputMargin));

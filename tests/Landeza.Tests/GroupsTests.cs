@@ -76,7 +76,7 @@ public class GroupsTests : AppTestContext
         var page = Page();
         Button("Add group").Click();
         page.Find("#AddDiscussionFormTitle").Change("Friends");
-        page.Find("#UsernameSearch").Change($"{m[1]}, {m[2]}");
+        page.Find("#UsernameSearch").Input($"{m[1]}, {m[2]}");
         await page.Find("#UsernameSearch").KeyDownAsync(new KeyboardEventArgs { Key = "Enter" });
         page.WaitForAssertion(() => Assert.Equal(2, page.FindAll("button[aria-label='Remove user']").Count));
         page.FindAll("button[aria-label='Remove user']")[1].Click();
@@ -104,7 +104,7 @@ public class GroupsTests : AppTestContext
         page.Find("#AddDiscussionFormTitle").Change("Old");
         await page.Find("form").SubmitAsync();
         page.WaitForAssertion(() => Assert.Contains("A group named 'Old' already exists.", page.Markup));
-        page.Find("#UsernameSearch").Change("nobody-here");
+        page.Find("#UsernameSearch").Input("nobody-here");
         await page.Find("#UsernameSearch").KeyDownAsync(new KeyboardEventArgs { Key = "Enter" });
         page.WaitForAssertion(() => Assert.Contains("Username 'nobody-here' not found.", page.Markup));
         Assert.Single(ServerGroups());
