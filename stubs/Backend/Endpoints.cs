@@ -194,10 +194,10 @@ public static class Endpoints
         {
             var form = await request.ReadFormAsync();
             var language = form["language"].ToString();
-            return Wav.Seconds(form.Files["audio"]) is { } seconds
+            return await Speech.Transcribe(form.Files["audio"]) is { } text
                 ? Results.Ok(new TranscriptionResult
                 {
-                    Text = $"A recording of {seconds:0.0} seconds.",
+                    Text = text,
                     Language = string.IsNullOrEmpty(language) || language == "auto" ? culture : language,
                 })
                 : Error(400, "The audio is not a WAV recording.");
@@ -281,29 +281,26 @@ public static class Endpoints
     }
 }
 
-/// <summary>Stand-in of speech-to-text: it only reads the WAV header.</summary>
-static class Wav
+/// <summary>Speech-to-text: transcribe.py (pocketsphinx) beside the backend reads the WAV.</summary>
+static class Speech
 {
-    public static double? Seconds(IFormFile? file)
+    /// <summary>The words heard, or null when the file is not a WAV recording.</summary>
+    public static async Task<string?> Transcribe(IFormFile? file)
     {
         if (file is null) return null;
-        using var reader = new BinaryReader(file.OpenReadStream());
-        if (file.Length < 12 || reader.ReadUInt32() != 0x46464952 /* RIFF */ || reader.ReadUInt32() == 0 || reader.ReadUInt32() != 0x45564157 /* WAVE */)
-            return null;
-        uint byteRate = 0;
-        while (reader.BaseStream.Position + 8 <= reader.BaseStream.Length)
+        using var python = Process.Start(new ProcessStartInfo("python3", Path.Combine(AppContext.BaseDirectory, "transcribe.py"))
         {
-            var (id, size) = (reader.ReadUInt32(), reader.ReadUInt32());
-            if (id == 0x20746D66 /* "fmt " */ && size >= 16)
-            {
-                reader.ReadBytes(8);
-                byteRate = reader.ReadUInt32();
-                reader.ReadBytes((int)size - 12);
-            }
-            else if (id == 0x61746164 /* data */)
-                return byteRate == 0 ? null : (double)Math.Min(size, reader.BaseStream.Length - reader.BaseStream.Position) / byteRate;
-            else reader.BaseStream.Seek(size + (size & 1), SeekOrigin.Current);
-        }
-        return null;
+            RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+        })!;
+        var (text, error) = (python.StandardOutput.ReadToEndAsync(), python.StandardError.ReadToEndAsync());
+        await file.CopyToAsync(python.StandardInput.BaseStream);
+        python.StandardInput.Close();
+        await python.WaitForExitAsync();
+        return python.ExitCode switch
+        {
+            0 => (await text).Trim(),
+            2 => null,
+            _ => throw new InvalidOperationException("transcribe.py: " + await error),
+        };
     }
 }

@@ -11,16 +11,8 @@ namespace Landeza.Tests;
 
 public class TranscribeTests : AppTestContext
 {
-    /// <summary>A 16 kHz mono 16-bit WAV of silence.</summary>
-    static byte[] Wav(double seconds)
-    {
-        int data = (int)(seconds * 16000) * 2;
-        using var ms = new MemoryStream();
-        using var w = new BinaryWriter(ms);
-        w.Write("RIFF"u8); w.Write(36 + data); w.Write("WAVEfmt "u8); w.Write(16); w.Write((short)1); w.Write((short)1);
-        w.Write(16000); w.Write(32000); w.Write((short)2); w.Write((short)16); w.Write("data"u8); w.Write(data); w.Write(new byte[data]);
-        return ms.ToArray();
-    }
+    /// <summary>"Hello world, this is a test" spoken by espeak-ng, as the microphone module sends it: 16 kHz mono 16-bit WAV.</summary>
+    static readonly byte[] Hello = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "hello.wav"));
 
     /// <summary>The admin demo on the settings page, with the microphone module answering as a browser with one microphone.</summary>
     async Task<IRenderedComponent<TranscribeAndTransformForm>> Demo(long recordedBytes = 4000, byte[]? wav = null)
@@ -43,14 +35,14 @@ public class TranscribeTests : AppTestContext
     [Fact]
     public async Task An_admin_records_pauses_resumes_stops_and_gets_the_transcription_back_editable()
     {
-        var form = await Demo(wav: Wav(1.5));
+        var form = await Demo(wav: Hello);
 
         Click(form, "Start capture");
         Click(form, "Pause");
         Click(form, "Resume");
         Click(form, "Stop");
 
-        form.WaitForAssertion(() => Assert.Equal("A recording of 1.5 seconds.", form.Find("textarea").GetAttribute("value")));
+        form.WaitForAssertion(() => Assert.StartsWith("hello world", form.Find("textarea").GetAttribute("value")));
         Assert.Contains(Browser.Calls, c => c.Identifier == "start" && (string?)c.Args[0] == "mic1");
         Assert.Equal(["start", "pause", "resume", "stop", "process", "attachPlayback"],
             Browser.Calls.Select(c => c.Identifier).Where(i => i is "start" or "pause" or "resume" or "stop" or "process" or "attachPlayback"));
@@ -92,14 +84,14 @@ public class TranscribeTests : AppTestContext
     [Fact]
     public async Task An_imported_file_over_20_MB_is_refused_with_a_message_and_one_within_is_transcribed()
     {
-        var form = await Demo(wav: Wav(1));
+        var form = await Demo(wav: Hello);
 
         form.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(new byte[20 * 1024 * 1024 + 1], "big.wav", contentType: "audio/wav"));
         form.WaitForAssertion(() => Assert.Contains("exceeds the maximum allowed size", form.Find(".mud-input-error").TextContent));
         Assert.DoesNotContain(Browser.Calls, c => c.Identifier == "loadBlob");
 
-        form.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(Wav(1), "note.wav", contentType: "audio/wav"));
-        form.WaitForAssertion(() => Assert.Equal("A recording of 1.0 seconds.", form.Find("textarea").GetAttribute("value")));
+        form.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(Hello, "note.wav", contentType: "audio/wav"));
+        form.WaitForAssertion(() => Assert.StartsWith("hello world", form.Find("textarea").GetAttribute("value")));
     }
 
     [Fact]
