@@ -280,10 +280,11 @@ public class CascadingState : ComponentBase, IAsyncDisposable
         Logger.Process("INITIALIZING_ ASYNC {0}", nameof(CascadingState), LogLevel.Information);
         try
         {
-            // The cached configuration is applied first. It is replaced only by a server copy
-            // flagged IsOnlineSynced, so offline starts keep the last synced settings.
+            // The cached configuration is applied first, else the descriptor's default. It is
+            // replaced only by a server copy flagged IsOnlineSynced, so offline starts keep the last
+            // synced settings.
             Landeza.Shared.ClientConfiguration cachedClientConfiguration = await UpdatedStorage.GetLocal<Landeza.Shared.ClientConfiguration>("ClientConfiguration");
-            ClientConfiguration = cachedClientConfiguration;
+            ClientConfiguration = cachedClientConfiguration ?? Descriptor.DefaultConfiguration();
 
             Landeza.Shared.ClientConfiguration clientConfiguration = await DataService.GetClientConfiguration(default);
             if (clientConfiguration.IsOnlineSynced)
@@ -308,7 +309,7 @@ public class CascadingState : ComponentBase, IAsyncDisposable
             if (PublicCache.CurrentLanguageCode is null)
             {
                 PublicCacheData publicCacheData = await UpdatedStorage.GetLocal<PublicCacheData>("PublicCacheData");
-                PublicCache = publicCacheData;
+                PublicCache = publicCacheData ?? PublicCache;
             }
 
             // Online status is settled before the JS reference is handed over, so JS callbacks
@@ -580,6 +581,7 @@ public class CascadingState : ComponentBase, IAsyncDisposable
     public async ValueTask DisposeAsync()
     {
         navigationGuard?.Dispose();
+        jsObjectReference?.Dispose();
 
         try
         {

@@ -75,12 +75,22 @@ public class LocalizableComponentBase<TState, TData> : ComponentBase, IAsyncDisp
                 if (CascadingState?.State?.IsOffline != false) continue;
 
                 // Polling is stopped and the queue is copied and cleared before the jobs run. Jobs
-                // queued during the run wait for the next poll.
+                // queued during the run wait for the next poll. A failing job is logged and the
+                // later ones still run.
                 StopOnlinePolling();
                 var jobs = _onlineJobs.ToList();
                 _onlineJobs.Clear();
                 foreach (var job in jobs)
-                    await InvokeAsync(job);
+                {
+                    try
+                    {
+                        await InvokeAsync(job);
+                    }
+                    catch (Exception ex)
+                    {
+                        await CascadingState.ProcessError(ex, $"{GetType().Name}.{nameof(PollUntilOnline)}");
+                    }
+                }
                 await InvokeAsync(StateHasChanged);
                 return;
             }

@@ -200,7 +200,7 @@ public partial class AdminLogs : LocalizableComponentBase
             if (CascadingState.State.IsOnline && MainLogs.Count > 0)
             {
                 privateCacheData.LastCacheViewLogs = DateTime.Now.Ticks;
-                privateCacheData.LogTypes = MainLogs.Select(l => l.Level).Distinct().Select(t => new LogType { Type = t }).Prepend(new LogType { Type = "All" }).ToList();
+                privateCacheData.LogTypes = LogsFilter.LogTypes = MainLogs.Select(l => l.Level).Distinct().Select(t => new LogType { Type = t }).Prepend(new LogType { Type = "All" }).ToList();
                 await UpdatedStorage.SetLocal<PrivateCacheData>("PrivateCacheData", privateCacheData);
             }
 

@@ -157,7 +157,7 @@ public class MyGroupsBase : LocalizableComponentBase, IDisposable
                 // With both terms set, the group's name must equal one listed group name, and at
                 // least one listed user must be a member.
                 if (hasUsersToSearch && hasGroupsToSearch)
-                    return (groups.Contains(ug!.Name.ToLower()) && users.Any(u => ug!.Users.Any(uu => uu.UserName == u)));
+                    return (groups.Contains(ug!.Name.ToLower()) && users.Any(u => ug!.Users.Any(uu => uu.UserName.ToLower() == u)));
                 else if (hasUsersToSearch && !hasGroupsToSearch)
                 {
                     // A single user term is compared exactly with member user names, without
@@ -165,7 +165,7 @@ public class MyGroupsBase : LocalizableComponentBase, IDisposable
                     if (!hasMultipleUsers)
                         return ug!.Users.Any(u => u.UserName == SearchUser);
                     else
-                        return users.Any(u => ug!.Users.Any(uu => uu.UserName == u));      
+                        return users.Any(u => ug!.Users.Any(uu => uu.UserName.ToLower() == u));      
 
                 }
                 else if (!hasUsersToSearch && hasGroupsToSearch)

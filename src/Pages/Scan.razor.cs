@@ -476,6 +476,7 @@ public class Scan : LocalizableComponentBase
         // stays null if the preview was never rendered.
         if (MultiFormatReaderRef != null)
             await MultiFormatReaderRef.DisposeAsync();
+        invitationPopupReference?.Dispose();
 
         await base.DisposeAsync();
     }
@@ -665,6 +666,9 @@ public class Scan : LocalizableComponentBase
                                                 .FirstOrDefault(d => d.DeviceId == QrCodeInputDevice)?.Label
                                                 ?? Localizer["[Device without name/label]"];
             }
+
+            // The preview runs, so the submit and the result panel are released.
+            IsDisabled = false;
         }
         catch (Exception ex)
         {

@@ -373,9 +373,9 @@ __builder.CloseComponent();
 		if (SearchText.Contains(','))
 		{
 			List<string> searches = SearchText.Split(',').ToList();
-			// This removes the empty pieces that come from doubled or trailing commas, such as
-			// "ann,,bob,".
-			searches.RemoveAll(string.IsNullOrEmpty);
+			// This removes the empty or blank pieces that come from doubled or trailing commas, such
+			// as "ann,,bob, ".
+			searches.RemoveAll(string.IsNullOrWhiteSpace);
 
 			List<(bool isFound, string search)> searchesResults = [];
 			foreach (string search in searches)
@@ -465,7 +465,8 @@ __builder.CloseComponent();
 				Form.Users.Add(SearchText);
 			}
 
-			// The left list gets a ticked entry for the new name, so it matches the group list.
+			// The left list gets a ticked entry for the new name, or its known entry is ticked, so
+			// it matches the group list.
 			if (!AllUsers.Any(u => u.UserName == SearchText))
 			{
 				AllUsers.Add(new KnownUser
@@ -473,6 +474,10 @@ __builder.CloseComponent();
 					UserName = SearchText,
 					IsSelected = true
 				});
+			}
+			else
+			{
+				AllUsers.First(u => u.UserName == SearchText).IsSelected = true;
 			}
 
 			ErrorMessage = null;

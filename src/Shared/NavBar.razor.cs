@@ -376,8 +376,10 @@ public class NavBar : LocalizableComponentBase, IDisposable
 		}
 		else
 		{
-			// Count 0 shows the empty state; the loop below then adds nothing.
-			if (CascadingState.CurrentApps.Count == 0)
+			// The filter runs once into an array before any frames are added. No app left to show
+			// gives the empty state; the loop below then adds nothing.
+			var apps = CascadingState.CurrentApps.Where(a => !a.IsHidden && isAvailable(a)).ToArray();
+			if (apps.Length == 0)
 			{
 				builder.OpenComponent<EmptyState>(2);
 				builder.AddComponentParameter(3, "Dense", true);
@@ -387,10 +389,7 @@ public class NavBar : LocalizableComponentBase, IDisposable
 				builder.CloseComponent();
 			}
 
-			// The filter runs once into an array before any frames are added. The empty state
-			// above checks the unfiltered list, so an all-hidden list shows neither the empty
-			// state nor any links.
-			foreach (var app in CascadingState.CurrentApps.Where(a => !a.IsHidden && isAvailable(a)).ToArray())
+			foreach (var app in apps)
 			{
 				builder.OpenComponent<MudNavLink>(7);
 				// Keying by the app instance lets the diff move links when the filtered list

@@ -59,10 +59,10 @@ public class UpdatedStorage<DbType> : IUpdatedStorage<DbType> where DbType : IDb
         , CancellationToken ct = default)
     {
         // Cache-only writes replace the cached value without touching IndexedDB, so they are lost
-        // on reload.
+        // on reload. The cache holds a list, as the reads look it up.
         if (isCacheOnly || dbStore.Contains("CacheOnly"))
         {
-            _memoryCache.Set(dbStore, values, TimeSpan.FromDays(365));
+            _memoryCache.Set(dbStore, values as List<T> ?? values.ToList(), TimeSpan.FromDays(365));
             return;
         }
 
@@ -72,7 +72,7 @@ public class UpdatedStorage<DbType> : IUpdatedStorage<DbType> where DbType : IDb
         if(replace)
             await DbStorage.DeleteAll(dbStore, ct);
         await DbStorage.UpsertMany(dbStore, values, ct);
-        _memoryCache.Set(dbStore, values
+        _memoryCache.Set(dbStore, values as List<T> ?? values.ToList()
             , TimeSpan.FromDays(365));
     }
 

@@ -4,6 +4,7 @@ using System.Net.Http.Json;
 using AngleSharp.Dom;
 using Bunit;
 using Landeza.Client.SharedComponents.Pages;
+using Landeza.Client.SharedComponents.Storage;
 using Landeza.Shared;
 using Landeza.Shared.Data;
 using Landeza.Shared.Json;
@@ -65,6 +66,17 @@ public class AdminTests : AppTestContext
 
     static Task<HttpResponseMessage> Login(string user) =>
         Send(HttpMethod.Post, ApiPaths.User.Login, new LoginForm { Username = user, Password = Password });
+
+    [Fact]
+    public async Task Stores_written_from_an_array_read_back()
+    {
+        Start();
+        var storage = Get<IUpdatedStorage<DefaultDbDexieStorage>>();
+        await storage.SetAll("UserStatsCacheOnly", new[] { new ViewUserStats { UserName = "a" } });
+        Assert.Equal("a", Assert.Single((await storage.GetAll<ViewUserStats>("UserStatsCacheOnly"))!).UserName);
+        await storage.SetAll("ServerLogs", new[] { new ViewLog { Id = "1", Level = "Error" } });
+        Assert.Equal("Error", Assert.Single((await storage.GetAll<ViewLog>("ServerLogs"))!).Level);
+    }
 
     [Fact]
     public async Task Accounts_list_searches_and_a_row_opens_the_detail_with_a_copyable_id()

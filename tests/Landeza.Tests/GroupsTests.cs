@@ -19,8 +19,8 @@ public class GroupsTests : AppTestContext
     static async Task<string[]> Accounts(int count)
     {
         await using var elsewhere = new AppTestContext();
-        // "u" and hex digits: a name never holds the placeholders m0 and m1 that the search tests replace.
-        var names = Enumerable.Range(0, count).Select(_ => NewName("u")).ToArray();
+        // "U" and hex digits: a name never holds the placeholders m0 and m1 that the search tests replace.
+        var names = Enumerable.Range(0, count).Select(_ => NewName("U")).ToArray();
         foreach (var name in names) await elsewhere.SignUpAsync(name);
         return names;
     }
@@ -91,6 +91,19 @@ public class GroupsTests : AppTestContext
         await page.Find("form").SubmitAsync();
         page.WaitForAssertion(() => Assert.Equal(["Best friends", "Old"], Cards(page).Order()));
         Assert.Equal([m[1]], ServerGroups().Single(g => g.Name == "Best friends").MemberIds.Select(id => BackendStore.FindById(id)!.UserName));
+    }
+
+    [Fact]
+    public async Task A_known_user_searched_by_name_joins_the_group_ticked()
+    {
+        var m = await Accounts(1);
+        await SignedInWith(("Old", [m[0]]));
+        var page = Page();
+        Button("Add group").Click();
+        page.Find("#UsernameSearch").Input(m[0]);
+        await page.Find("#UsernameSearch").KeyDownAsync(new KeyboardEventArgs { Key = "Enter" });
+        page.WaitForAssertion(() => Assert.Single(page.FindAll("button[aria-label='Remove user']")));
+        Assert.True(page.FindAll("input[type=checkbox]").Single(c => c.ParentElement!.ParentElement!.TextContent.Contains(m[0])).HasAttribute("checked"));
     }
 
     [Fact]

@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace Landeza.Tests;
 
@@ -39,6 +40,22 @@ public class NavigationTests : AppTestContext
         var root = Render<CascadingState>(p => p.AddChildContent(App));
         root.WaitForState(() => root.Instance.State.IsOnline);
         return root;
+    }
+
+    [Fact]
+    public void FirstStartOffline_WithNothingStored_StillSetsTheAppUp()
+    {
+        Services.AddHttpClient("default").ConfigurePrimaryHttpMessageHandler(() => new Unreachable());
+        var root = Render<CascadingState>();
+        root.WaitForState(() => Browser.Called("isComingFromTheUsual"));
+        Assert.True(root.Instance.State.IsOffline);
+        Assert.Equal(Descriptor.AboutLink, root.Instance.ClientConfiguration.AboutLink);
+    }
+
+    sealed class Unreachable : HttpMessageHandler
+    {
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken ct)
+            => throw new HttpRequestException("No route to the backend.");
     }
 
     [Fact]

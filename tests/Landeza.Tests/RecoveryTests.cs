@@ -1,4 +1,5 @@
 using Bunit;
+using Landeza.Client.SharedComponents.Components;
 using Landeza.Client.SharedComponents.Pages;
 using Landeza.Client.SharedComponents.Services;
 using Landeza.Shared.User;
@@ -88,6 +89,29 @@ public class RecoveryTests : AppTestContext
         var page = RenderPage<PasswordRecovery>("/password-recovery/" + code, p => p.Add(x => x.rc, code));
         page.WaitForAssertion(() => Assert.Contains("This recovery link is not valid any more.", page.Markup));
         Assert.NotNull(page.Find("fieldset").GetAttribute("disabled"));
+    }
+
+    [Fact]
+    public void Jobs_waiting_to_be_online_all_run_when_one_of_them_fails()
+    {
+        Start();
+        var root = Render<CascadingState>(p => p.AddChildContent<TwoJobs>());
+        var jobs = root.FindComponent<TwoJobs>();
+        jobs.WaitForState(() => jobs.Instance.SecondRan);
+        Assert.Contains("first job", string.Concat(Browser.Stores.Single(s => s.Key.EndsWith("/ClientsLogs")).Value.Rows.Values.Select(r => r.Value.ToJsonString())));
+    }
+
+    /// <summary>A page that, like the recovery page offline, queues work until the app is online.</summary>
+    sealed class TwoJobs : LocalizableComponentBase
+    {
+        public bool SecondRan;
+
+        protected override void OnInitialized()
+        {
+            WhenOnline(() => throw new InvalidOperationException("first job"));
+            WhenOnline(() => { SecondRan = true; return Task.CompletedTask; });
+            StartOnlinePolling(TimeSpan.FromMilliseconds(50));
+        }
     }
 
     static readonly Lazy<Mailbox> Mail = new(() =>

@@ -66,6 +66,19 @@ public class ScanTests : AppTestContext
     }
 
     [Fact]
+    public void The_camera_turned_on_again_frees_the_submit_once_its_preview_runs()
+    {
+        Browser.Answers["start"] = _ => new BlazorZXingJs.MultiFormatReaderStartEventArgs { DeviceId = "cam" };
+        var page = RenderPage<Scan>("/scan");
+        Act(() => page.Find(".mud-expand-panel-header").Click());
+        Act(() => page.FindAll("button").Single(b => b.TextContent.Contains("Webcam ON")).Click());
+        Act(() => page.FindAll("button").Single(b => b.TextContent.Contains("Webcam OFF")).Click());
+        page.WaitForAssertion(() => Assert.Equal(2, Browser.Calls.Count(c => c.Identifier == "start")));
+        page.WaitForAssertion(() => Assert.Contains("No sharing or invites found yet", page.Markup));
+        Assert.False(page.Find("button[type=submit]").HasAttribute("disabled"));
+    }
+
+    [Fact]
     public void The_scan_settings_switch_is_stored_and_keeps_the_camera_off()
     {
         var settings = RenderPage<ScanSettings>("/scan/settings");

@@ -63,6 +63,7 @@ public class MediaFileBgImageDisplay : LocalizableComponentBase
     {
         if (_fileData == null || string.IsNullOrEmpty(_fileType))
         {
+            FileUrl = null;
             return;
         }
 

@@ -66,6 +66,7 @@ public class MediaFileDisplay : LocalizableComponentBase
     {
         if (_fileData == null || string.IsNullOrEmpty(_fileType))
         {
+            FileUrl = null;
             return;
         }
 

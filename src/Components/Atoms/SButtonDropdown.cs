@@ -11,9 +11,8 @@ using Landeza.Shared;
 namespace Landeza.Client.SharedComponents.Components.Atoms;
 
 /// <summary>
-/// IsOpen is bound two-way through IsOpenChanged, but the menu's OpenChanged only writes the local
-/// property. IsOpenChanged is never invoked here, so a parent binding does not see menu-driven
-/// changes.
+/// IsOpen is bound two-way through IsOpenChanged: the menu's OpenChanged writes the local property
+/// and passes the new value on, so a parent binding sees menu-driven changes.
 /// </summary>
 public class SButtonDropdown : ComponentBase
 {
@@ -57,7 +56,7 @@ public class SButtonDropdown : ComponentBase
         builder.AddComponentParameter(6, "Open", IsOpen);
         // The lambda is wrapped with this as the receiver, so assigning IsOpen triggers a
         // re-render. That re-render is what flips the chevron and aria-expanded.
-        builder.AddComponentParameter(7, "OpenChanged", EventCallback.Factory.Create<bool>(this, (Action<bool>)(value => IsOpen = value)));
+        builder.AddComponentParameter(7, "OpenChanged", EventCallback.Factory.Create<bool>(this, (Func<bool, Task>)(value => IsOpenChanged.InvokeAsync(IsOpen = value))));
         builder.AddAttribute(8, "ActivatorContent", (RenderFragment<MenuContext>)(context => activator =>
         {
             // Both activator variants share this toggle, so a click opens or closes the menu

@@ -180,9 +180,8 @@ public class TagsInput : LocalizableComponentBase
                 return;
         }
 
-        // Null or empty input is ignored, but whitespace-only input passes this check and is
-        // trimmed to an empty tag.
-        if (string.IsNullOrEmpty(tagInput)) return;
+        // Null, empty or whitespace-only input is ignored.
+        if (string.IsNullOrWhiteSpace(tagInput)) return;
 
         // List input is split and each trimmed part is added once; parts already present are
         // skipped.
@@ -214,7 +213,7 @@ public class TagsInput : LocalizableComponentBase
     /// </summary>
     private void OnAddTagClicked()
     {
-        if (string.IsNullOrEmpty(tagInput)) return;
+        if (string.IsNullOrWhiteSpace(tagInput)) return;
 
         if (SUtility.IsList(tagInput))
         {

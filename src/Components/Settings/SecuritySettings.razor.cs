@@ -104,7 +104,7 @@ public class SecuritySettings : LocalizableComponentBase
                     form.AddMarkupContent(28, "\n\n\t\t\t\t");
                     form.OpenComponent<MudTextField<string>>(29);
                     form.AddComponentParameter(30, "id", "UserFormCurrentPassword");
-                    form.AddComponentParameter(31, "autocomplete", "new-password");
+                    form.AddComponentParameter(31, "autocomplete", "current-password");
                     form.AddComponentParameter(32, "Label", (string)Localizer["Current password"]);
                     form.AddComponentParameter(33, "Variant", MudC.InputVariant);
                     form.AddComponentParameter(34, "Margin", MudC.InputMargin);

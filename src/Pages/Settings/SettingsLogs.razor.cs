@@ -50,8 +50,7 @@ public class SettingsLogsBase : LocalizableComponentBase, IDisposable
 	protected bool IsDisabled;
 
 	/// <summary>
-	/// IsDisabled is reset only on success; after an exception it stays true and no snackbar is
-	/// shown.
+	/// IsDisabled is reset on success and after an exception; an exception shows no snackbar.
 	/// </summary>
 	protected async Task RefreshLogs() {
 		try
@@ -65,6 +64,7 @@ public class SettingsLogsBase : LocalizableComponentBase, IDisposable
 		catch (Exception ex)
 		{
 			await Logger.ProcessError(ex, nameof(SettingsLogs) + "." + nameof(RefreshLogs));
+			IsDisabled = false;
 		}
 	}
 }
