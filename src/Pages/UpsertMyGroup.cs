@@ -367,6 +367,9 @@ __builder.CloseComponent();
 		// Every early return below must set DisabledInput back to false. Otherwise the search
 		// field and the submit button stay locked.
 		DisabledInput = true;
+		// The locked submit button is drawn before the names are added, also when every name is
+		// already known and nothing else awaits; otherwise the Enter key also submits the form.
+		await Task.Yield();
 
 		// A comma switches to batch mode, where each part is trimmed and looked up on its own. For
 		// example, "ann, bob" gives two lookups, "ann" and "bob".

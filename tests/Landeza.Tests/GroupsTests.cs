@@ -107,6 +107,23 @@ public class GroupsTests : AppTestContext
     }
 
     [Fact]
+    public async Task Enter_on_known_names_locks_the_submit_so_the_browser_does_not_submit()
+    {
+        var m = await Accounts(2);
+        await SignedInWith(("Old", [m[0], m[1]]));
+        var page = Page();
+        Button("Add group").Click();
+        page.Find("#UsernameSearch").Input($"{m[0]}, {m[1]}");
+        Act(() =>
+        {
+            page.Find("#UsernameSearch").KeyDown(new KeyboardEventArgs { Key = "Enter" });
+            // A browser's Enter submits the form after the key's handlers, unless its submit button is disabled by then.
+            Assert.True(page.Find("button[type=submit]").HasAttribute("disabled"));
+        });
+        page.WaitForAssertion(() => Assert.False(page.Find("button[type=submit]").HasAttribute("disabled")));
+    }
+
+    [Fact]
     public async Task Mistakes_are_shown_in_the_form_and_nothing_is_saved()
     {
         await SignedInWith(("Old", []));
