@@ -58,11 +58,14 @@ public class UpdatedStorage<DbType> : IUpdatedStorage<DbType> where DbType : IDb
         , bool replace = false
         , CancellationToken ct = default)
     {
+        // The cache holds a list, as the reads look it up.
+        var list = values as List<T> ?? values.ToList();
+
         // Cache-only writes replace the cached value without touching IndexedDB, so they are lost
-        // on reload. The cache holds a list, as the reads look it up.
+        // on reload.
         if (isCacheOnly || dbStore.Contains("CacheOnly"))
         {
-            _memoryCache.Set(dbStore, values as List<T> ?? values.ToList(), TimeSpan.FromDays(365));
+            _memoryCache.Set(dbStore, list, TimeSpan.FromDays(365));
             return;
         }
 
@@ -71,8 +74,8 @@ public class UpdatedStorage<DbType> : IUpdatedStorage<DbType> where DbType : IDb
         // database can differ until a refresh.
         if(replace)
             await DbStorage.DeleteAll(dbStore, ct);
-        await DbStorage.UpsertMany(dbStore, values, ct);
-        _memoryCache.Set(dbStore, values as List<T> ?? values.ToList()
+        await DbStorage.UpsertMany(dbStore, list, ct);
+        _memoryCache.Set(dbStore, list
             , TimeSpan.FromDays(365));
     }
 
