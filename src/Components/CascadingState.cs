@@ -330,7 +330,7 @@ public class CascadingState : ComponentBase, IAsyncDisposable
             if (PublicCache.IsServicePingOn)
                 Status.StartStopOnlinePing(start: true);
 
-            if (Status.IsComingFromTheUsual() && !Navigation.Uri.Contains("/wechat"))
+            if (Status.IsWeChatBrowser() && !Navigation.Uri.Contains("/wechat"))
                 Navigation.NavigateTo("/wechat", false, true);
         }
         catch (Exception ex)

@@ -1,3 +1,4 @@
+using System.Net;
 using System.Threading.Tasks;
 using BlazorDexie;
 using Microsoft.AspNetCore.Components;
@@ -328,7 +329,7 @@ public class LoginEmbeddedForm : LocalizableComponentBase, IDisposable
 
 			// A 204 carries no user or theme to unpack. A full reload to the main path lets the
 			// app pick up the session state from scratch.
-			if (result.StatusCode == 204)
+			if (result.StatusCode == (int)HttpStatusCode.NoContent)
 			{
 				Navigation.NavigateTo(Descriptor.MainPath, forceLoad: true);
 				return;
@@ -352,7 +353,7 @@ public class LoginEmbeddedForm : LocalizableComponentBase, IDisposable
 			CascadingState.UpdatePublicCacheNoStateHasChanged(CascadingState.PublicCache);
 
 			// status
-			Status.Language(CascadingState.PublicCache.CurrentLanguageCode);
+			Status.SetLanguage(CascadingState.PublicCache.CurrentLanguageCode);
 
 			// set to local
 			var dbCache = await UpdatedStorage.GetLocal<PrivateCacheData>(nameof(PrivateCacheData));

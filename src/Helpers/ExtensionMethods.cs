@@ -165,7 +165,7 @@ public static class ExtensionMethods
 
                     publicCache.CurrentLanguageCode = culture.TwoLetterISOLanguageName;
                     await updatedStorage.SetLocal("PublicCacheData", publicCache, ct);
-                    status.Language(publicCache.CurrentLanguageCode);
+                    status.SetLanguage(publicCache.CurrentLanguageCode);
                 }
             }
             culture ??= new CultureInfo(publicCache.CurrentLanguageCode == "en" ? "en-GB" : publicCache.CurrentLanguageCode ?? "en-GB");

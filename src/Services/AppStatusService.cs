@@ -1,9 +1,8 @@
+using System.Net;
 using Microsoft.JSInterop;
 using MudBlazor;
 using Landeza.Client.SharedComponents.Models;
 using Landeza.Shared;
-using JSInProcessRuntimeExtensions = Microsoft.JSInterop.JSInProcessRuntimeExtensions;
-using JSRuntimeExtensions = Microsoft.JSInterop.JSRuntimeExtensions;
 
 namespace Landeza.Client.SharedComponents.Services;
 /// <summary>
@@ -15,11 +14,11 @@ public class AppStatusService
     private IJSRuntime _jsRuntime;
     private IBrowserViewportService _browserViewport;
 
-    public AppStatusService(IJSRuntime JSRuntime
-        , IBrowserViewportService BrowserViewport)
+    public AppStatusService(IJSRuntime jsRuntime
+        , IBrowserViewportService browserViewport)
     {
-        _jsRuntime = JSRuntime;
-        _browserViewport = BrowserViewport;
+        _jsRuntime = jsRuntime;
+        _browserViewport = browserViewport;
         // This cast only works in Blazor WebAssembly, where the runtime is in-process. Elsewhere
         // the constructor throws.
         JsSyncRuntime = (IJSInProcessRuntime)_jsRuntime;
@@ -31,23 +30,23 @@ public class AppStatusService
     {
         // The cancellation token is not passed on, so cancelling does not abort the JS call. The
         // same holds for the other methods that take ct without forwarding it.
-        return JSRuntimeExtensions.InvokeAsync<bool>(_jsRuntime, "tryPersistData");
+        return _jsRuntime.InvokeAsync<bool>("tryPersistData");
     }
 
     public void StartStopOnlinePing(bool start)
     {
-        JSInProcessRuntimeExtensions.InvokeVoid(JsSyncRuntime, "startStopOnlinePing", start);
+        JsSyncRuntime.InvokeVoid("startStopOnlinePing", start);
     }
 
     public void StartReleaseWatch()
     {
         // Interval given to the release watcher, in milliseconds: 120000 ms is 2 minutes.
-        JSInProcessRuntimeExtensions.InvokeVoid(JsSyncRuntime, "startReleaseWatch", 120000);
+        JsSyncRuntime.InvokeVoid("startReleaseWatch", 120000);
     }
 
     public void CheckReleaseNow()
     {
-        JSInProcessRuntimeExtensions.InvokeVoid(JsSyncRuntime, "checkRelease");
+        JsSyncRuntime.InvokeVoid("checkRelease");
     }
 
     /// <summary>
@@ -59,7 +58,7 @@ public class AppStatusService
     }
     public void NavigateToRelease(string commit, string url)
     {
-        JSInProcessRuntimeExtensions.InvokeVoid(JsSyncRuntime, "navigateToRelease", commit, url);
+        JsSyncRuntime.InvokeVoid("navigateToRelease", commit, url);
     }
 
     /// <summary>
@@ -69,22 +68,22 @@ public class AppStatusService
     /// <param name="clearCaches">set to true to also clear the caches</param>
     public async ValueTask ReloadToRelease(string commit, bool clearCaches, CancellationToken ct = default)
     {
-        await JSRuntimeExtensions.InvokeVoidAsync(_jsRuntime, "reloadToRelease", ct, commit, clearCaches);
+        await _jsRuntime.InvokeVoidAsync("reloadToRelease", ct, commit, clearCaches);
     }
 
     public void AddHtmlClass(string css)
     {
-        JSInProcessRuntimeExtensions.InvokeVoid(JsSyncRuntime, "addHtmlClass", css);
+        JsSyncRuntime.InvokeVoid("addHtmlClass", css);
     }
 
     public void RemoveHtmlClass(string css)
     {
-        JSInProcessRuntimeExtensions.InvokeVoid(JsSyncRuntime, "removeHtmlClass", css);
+        JsSyncRuntime.InvokeVoid("removeHtmlClass", css);
     }
 
-    public bool IsComingFromTheUsual()
+    public bool IsWeChatBrowser()
     {
-        return JsSyncRuntime.Invoke<bool>("isComingFromTheUsual");
+        return JsSyncRuntime.Invoke<bool>("isWeChatBrowser");
     }
 
     public string[] Languages()
@@ -92,41 +91,40 @@ public class AppStatusService
         return JsSyncRuntime.Invoke<string[]>("getLanguages");
     }
 
-    public void Language(string language)
+    public void SetLanguage(string language)
     {
-        JSInProcessRuntimeExtensions.InvokeVoid(JsSyncRuntime, "setLanguage", language);
+        JsSyncRuntime.InvokeVoid("setLanguage", language);
     }
 
     public long GetHeight(string classId) 
     {
-        long height = JsSyncRuntime.Invoke<long>("getHeight", classId);
-        return height;
+        return JsSyncRuntime.Invoke<long>("getHeight", classId);
     }
 
     public async ValueTask ClearCache(CancellationToken ct = default)
     {
-        await JSRuntimeExtensions.InvokeVoidAsync(_jsRuntime, "clearCache");
+        await _jsRuntime.InvokeVoidAsync("clearCache");
     }
 
 
     public void DecodeBase64QrCode(string base64)
     {
-        JSInProcessRuntimeExtensions.InvokeVoid(JsSyncRuntime, "decodeBase64QrCode", base64);
+        JsSyncRuntime.InvokeVoid("decodeBase64QrCode", base64);
     }
 
     public async ValueTask ClearLocalStorage(CancellationToken ct = default)
     {
-        await JSRuntimeExtensions.InvokeVoidAsync(_jsRuntime, "clearLocalStorage");
+        await _jsRuntime.InvokeVoidAsync("clearLocalStorage");
     }
 
 	public async ValueTask<WebResult> UnregisterServiceWorkers(CancellationToken ct = default)
 	{
 		WebResult result = new();
-        string uns = await JSRuntimeExtensions.InvokeAsync<string>(_jsRuntime, "unregisterServiceWorkers");
+        string unregisterResult = await _jsRuntime.InvokeAsync<string>("unregisterServiceWorkers");
 		// Only this exact success text from JS counts as success. Any other text is returned as
 		// the error message with status 400.
-		if (uns != "Successfully unregistered")
-			return result.Invalidate(uns, 400, null);
+		if (unregisterResult != "Successfully unregistered")
+			return result.Invalidate(unregisterResult, (int)HttpStatusCode.BadRequest, null);
 		return result;
 	}
 
@@ -143,28 +141,28 @@ public class AppStatusService
 
     public async ValueTask ShareTextUrl(string title, string text, Uri uri, CancellationToken ct = default)
     {
-        await JSRuntimeExtensions.InvokeVoidAsync(_jsRuntime, "shareTextUrl", title, text, uri.ToString());
+        await _jsRuntime.InvokeVoidAsync("shareTextUrl", title, text, uri.ToString());
     }
 
     public async ValueTask ShareText(string title, string text, CancellationToken ct = default)
     {
-        await JSRuntimeExtensions.InvokeVoidAsync(_jsRuntime, "shareText", title, text);
+        await _jsRuntime.InvokeVoidAsync("shareText", title, text);
     }
 
     public async ValueTask CreateRedirect(string sessionId, string publicKey, CancellationToken ct = default)
     {
         // Uses the async call on the in-process runtime, so the JS result can be awaited.
-        await JSRuntimeExtensions.InvokeVoidAsync(JsSyncRuntime, "createChargeRedirect", sessionId, publicKey);
+        await JsSyncRuntime.InvokeVoidAsync("createChargeRedirect", sessionId, publicKey);
     }
 
 
     public async ValueTask<WebResult> CompressImage(byte[] originalImage, string contentType, CancellationToken ct = default)
     {
-        var compressedImage = await JSRuntimeExtensions.InvokeAsync<byte[]>(_jsRuntime, "compressImage", originalImage, contentType);
+        var compressedImage = await _jsRuntime.InvokeAsync<byte[]>("compressImage", originalImage, contentType);
         WebResult result = new();
         // An empty array from JS signals that compression failed.
         if (compressedImage.Length == 0)
-            return result.Invalidate("Can't compress.", 400, null);
+            return result.Invalidate("Can't compress.", (int)HttpStatusCode.BadRequest, null);
         result.Data = compressedImage;
 
         return result;

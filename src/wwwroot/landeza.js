@@ -85,7 +85,7 @@
     window.tryPersistData = async () => !!(navigator.storage?.persist && await navigator.storage.persist());
 
     // WeChat's in-app browser.
-    window.isComingFromTheUsual = () => /MicroMessenger/i.test(navigator.userAgent);
+    window.isWeChatBrowser = () => /MicroMessenger/i.test(navigator.userAgent);
 
     // A share sheet the user closes is no failure.
     const share = data => navigator.share(data).catch(e => { if (e.name !== 'AbortError') throw e; });

@@ -154,7 +154,7 @@ public class AppTestContext : BunitContext
         Services.GetRequiredService<NavigationManager>().NavigateTo(url);
         var root = Root = Render<CascadingState>(p => p.AddChildContent<LayoutView>(l => l
             .Add(v => v.Layout, typeof(SuperAppMainLayout)).Add(v => v.ChildContent, parameters ?? (_ => { }))));
-        root.WaitForState(() => root.Instance.State.IsOnline && Browser.Called("isComingFromTheUsual"));
+        root.WaitForState(() => root.Instance.State.IsOnline && Browser.Called("isWeChatBrowser"));
         return root.FindComponent<TPage>();
     }
 

@@ -47,7 +47,7 @@ public class NavigationTests : AppTestContext
     {
         Services.AddHttpClient("default").ConfigurePrimaryHttpMessageHandler(() => new Unreachable());
         var root = Render<CascadingState>();
-        root.WaitForState(() => Browser.Called("isComingFromTheUsual"));
+        root.WaitForState(() => Browser.Called("isWeChatBrowser"));
         Assert.True(root.Instance.State.IsOffline);
         Assert.Equal(Descriptor.AboutLink, root.Instance.ClientConfiguration.AboutLink);
     }

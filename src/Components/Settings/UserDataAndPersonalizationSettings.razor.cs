@@ -106,7 +106,7 @@ public class UserDataAndPersonalizationSettings : LocalizableComponentBase
 			// The NoStateHasChanged variant is enough here because the forced reload below
 			// re-renders everything anyway.
 			CascadingState.UpdatePublicCacheNoStateHasChanged(CascadingState.PublicCache);
-			Status.Language(languageCode);
+			Status.SetLanguage(languageCode);
 			if (IsAuthenticated)
 			{
 				// User settings are touched only when authenticated. For anonymous users the
@@ -209,7 +209,7 @@ public class UserDataAndPersonalizationSettings : LocalizableComponentBase
 			// This path awaits UpdatePublicCache rather than the NoStateHasChanged variant,
 			// because there is no page reload afterwards to refresh the view.
 			await CascadingState.UpdatePublicCache(CascadingState.PublicCache);
-			Status.Language(CascadingState.PublicCache.CurrentLanguageCode);
+			Status.SetLanguage(CascadingState.PublicCache.CurrentLanguageCode);
 
 			// Each line copies one submitted value into both the user settings and the live theme,
 			// so the two cannot disagree after a successful save.
