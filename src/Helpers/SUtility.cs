@@ -214,7 +214,7 @@ public static class SUtility
     {
         // Status 410 is the client's own cancellation response, so no toast is shown and null is
         // returned.
-        if (result.StatusCode == 410) return null;
+        if (result.StatusCode == (int)HttpStatusCode.Gone) return null;
         return snackbar.Add(ToFeedback(result.ErrorMessage), Severity.Error);
     }
 

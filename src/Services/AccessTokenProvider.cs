@@ -20,12 +20,12 @@ public class AccessTokenProvider : IAccessTokenProvider
     public ValueTask<AccessTokenResult> RequestAccessToken()
     {
         accessToken = _updatedStorage.GetLocalSync<AccessToken>("Tkn");
-        // Assumes ClientConfiguration is already in local storage. If it is missing, c is null and
+        // Assumes ClientConfiguration is already in local storage. If it is missing, it is null and
         // this throws.
-        ClientConfiguration c = _updatedStorage.GetLocalSync<ClientConfiguration>("ClientConfiguration")!;
+        ClientConfiguration clientConfiguration = _updatedStorage.GetLocalSync<ClientConfiguration>("ClientConfiguration")!;
         // A missing token or one whose Expires has passed reports RequiresRedirect. The frontend
         // base address is used as the redirect URL.
-        return ValueTask.FromResult(new AccessTokenResult(accessToken is null || DateTimeOffset.UtcNow > accessToken.Expires? AccessTokenResultStatus.RequiresRedirect : AccessTokenResultStatus.Success, accessToken, new Uri(c.FrontendBaseAddress).ToString(), null));
+        return ValueTask.FromResult(new AccessTokenResult(accessToken is null || DateTimeOffset.UtcNow > accessToken.Expires? AccessTokenResultStatus.RequiresRedirect : AccessTokenResultStatus.Success, accessToken, new Uri(clientConfiguration.FrontendBaseAddress).ToString(), null));
     }
 
     public async ValueTask<AccessTokenResult> RequestAccessToken(AccessTokenRequestOptions options)

@@ -10,8 +10,7 @@ public class ApiAuthorizationOptionsConfiguration : IPostConfigureOptions<Remote
     /// </summary>
     public static void Configure(RemoteAuthenticationOptions<ApiAuthorizationProviderOptions> options)
     {
-        var userOptions = options.UserOptions;
-        userOptions.RoleClaim ??= "role";
+        options.UserOptions.RoleClaim ??= "role";
     }
 
     public void PostConfigure(string name, RemoteAuthenticationOptions<ApiAuthorizationProviderOptions> options)

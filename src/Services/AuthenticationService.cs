@@ -48,15 +48,15 @@ public class AuthenticationService : IAuthenticationService
             );
 
             // The same body is read either as the error WebResult or, on success, as the JwtUser.
-            string invalidLoginResult = await response.Content.ReadAsStringAsync(ct);
+            string responseContent = await response.Content.ReadAsStringAsync(ct);
             if (!response.IsSuccessStatusCode)
             {
-                var webResult = invalidLoginResult.Deserialize<WebResult>(true);
+                var webResult = responseContent.Deserialize<WebResult>(true);
                 await _logger.ProcessError(webResult.ToString(_localizer), $"{nameof(AuthenticationService)}.Login", ct);
                 return webResult;
             }
             
-            JwtUser jwt = invalidLoginResult.Deserialize<JwtUser>(true);
+            JwtUser jwt = responseContent.Deserialize<JwtUser>(true);
 
             // The full JWT is stored before ClearSecrets runs, so local storage keeps the secrets
             // that are later stripped from the returned object.
@@ -83,7 +83,7 @@ public class AuthenticationService : IAuthenticationService
 
             // Any exception, including cancellation, becomes a generic 400 result instead of
             // propagating.
-            return new WebResult().Invalidate("Something went wrong. The details are in the logs under Settings.", 400, ex);
+            return new WebResult().Invalidate("Something went wrong. The details are in the logs under Settings.", (int)HttpStatusCode.BadRequest, ex);
         }
     }
 
@@ -97,10 +97,10 @@ public class AuthenticationService : IAuthenticationService
                 , ct
             );
 
-            string invalidLoginResult = await response.Content.ReadAsStringAsync(ct);
+            string responseContent = await response.Content.ReadAsStringAsync(ct);
             if (!response.IsSuccessStatusCode)
             {
-                var webResult = invalidLoginResult.Deserialize<WebResult>(true);
+                var webResult = responseContent.Deserialize<WebResult>(true);
                 await _logger.ProcessError(webResult.ToString(_localizer), $"{nameof(AuthenticationService)}.{nameof(SignUp)}", ct);
                 return webResult;
             }
@@ -110,7 +110,7 @@ public class AuthenticationService : IAuthenticationService
             if(response.StatusCode == HttpStatusCode.NoContent)
                 return new WebResult(){StatusCode = (int)HttpStatusCode.NoContent}; 
             
-            JwtUser jwt = invalidLoginResult.Deserialize<JwtUser>(true);
+            JwtUser jwt = responseContent.Deserialize<JwtUser>(true);
 
             await _updatedStorage.SetLocal("AuthData", jwt, ct);
 
@@ -130,7 +130,7 @@ public class AuthenticationService : IAuthenticationService
         {
             await _logger.ProcessError(ex, $"{nameof(AuthenticationService)}.{nameof(SignUp)}", ct);
 
-            return new WebResult().Invalidate("Something went wrong. The details are in the logs under Settings.", 400, ex);
+            return new WebResult().Invalidate("Something went wrong. The details are in the logs under Settings.", (int)HttpStatusCode.BadRequest, ex);
         }
     }
     

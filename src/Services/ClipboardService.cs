@@ -1,4 +1,4 @@
-using JSRuntimeExtensions = Microsoft.JSInterop.JSRuntimeExtensions;
+using Microsoft.JSInterop;
 
 namespace Landeza.Client.SharedComponents.Services;
 
@@ -22,7 +22,7 @@ public sealed class ClipboardService
     public ValueTask<string> ReadTextAsync(CancellationToken ct = default)
     {
         // The token is not forwarded, so it cannot cancel the read.
-        return JSRuntimeExtensions.InvokeAsync<string>(_jsRuntime, "navigator.clipboard.readText");
+        return _jsRuntime.InvokeAsync<string>("navigator.clipboard.readText");
     }
 
     /// <summary>
@@ -32,7 +32,7 @@ public sealed class ClipboardService
     /// <param name="text">the text to write</param>
     public ValueTask WriteTextAsync(string text, CancellationToken ct = default)
     {
-        return JSRuntimeExtensions.InvokeVoidAsync(_jsRuntime, "navigator.clipboard.writeText", text);
+        return _jsRuntime.InvokeVoidAsync("navigator.clipboard.writeText", text);
     }
 
 }

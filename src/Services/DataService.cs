@@ -16,7 +16,7 @@ namespace Landeza.Client.SharedComponents.Services;
 
 public class DataService
 {
-  private IHttpService _sApiHandler;
+  private IHttpService _httpService;
   private ILoggingService _logger;
   private CoalescingStringLocalizer _localizer;
   private IServiceProvider _serviceProvider;
@@ -34,7 +34,7 @@ public class DataService
     AppDescriptor descriptor
     )
   {
-    _sApiHandler = httpService;
+    _httpService = httpService;
     _logger = logger;
     _localizer = localizer;
     _serviceProvider = serviceProvider;
@@ -77,8 +77,8 @@ public class DataService
     try
     {
       _logger.Process("EXTERNAL LOGGING OUT", nameof(DataService) + "." + nameof(Logout));
-      var enumService = _serviceProvider.GetServices<ILogoutService>();
-      foreach (var service in enumService)
+      var logoutServices = _serviceProvider.GetServices<ILogoutService>();
+      foreach (var service in logoutServices)
       {
         await service.Logout(ct);
       }
@@ -104,7 +104,7 @@ public class DataService
       using var quickCancellation = new CancellationTokenSource(1000);
       // Uses the quick token, not ct, so cancelling the caller does not stop the probe. Reading
       // headers only makes the success check independent of body size.
-      var response = await _sApiHandler.GetTotallyAnon("/{culture}/PubApi/Data/Ping", completionOption: HttpCompletionOption.ResponseHeadersRead, cancellationToken: quickCancellation.Token);
+      var response = await _httpService.GetTotallyAnon("/{culture}/PubApi/Data/Ping", completionOption: HttpCompletionOption.ResponseHeadersRead, cancellationToken: quickCancellation.Token);
       return response.IsSuccessStatusCode;
     }
     catch
@@ -118,7 +118,7 @@ public class DataService
     var result = new WebResult();
     try
     {
-      var response = await _sApiHandler.GetTotallyAnon("/{culture}/PubApi/Data/Languages", cancellationToken: ct);
+      var response = await _httpService.GetTotallyAnon("/{culture}/PubApi/Data/Languages", cancellationToken: ct);
 
       // On failure the server body is passed back as the result, so callers see the server's own
       // error.
@@ -137,7 +137,7 @@ public class DataService
     {
       await _logger.ProcessError(ex, "DataService.GetLanguages", ct);
       // Exceptions are turned into a 400 result, so callers never need a try block.
-      return result.Invalidate("Something went wrong. The details are in the logs under Settings.", 400, ex);
+      return result.Invalidate("Something went wrong. The details are in the logs under Settings.", (int)HttpStatusCode.BadRequest, ex);
     }
   }
 
@@ -149,7 +149,7 @@ public class DataService
   {
     try
     {
-      var response = await _sApiHandler.Get($"/{{culture}}/PubApi/Data/Logs", cancellationToken: ct,
+      var response = await _httpService.Get("/{culture}/PubApi/Data/Logs", cancellationToken: ct,
         queryParams: [$"maxNumber={maxNumber}"]);
       if (!response.IsSuccessStatusCode)
         return [];
@@ -170,7 +170,7 @@ public class DataService
   {
     try
     {
-      var response = await _sApiHandler.Get($"/{{culture}}/PubApi/Data/AllData", cancellationToken: ct);
+      var response = await _httpService.Get("/{culture}/PubApi/Data/AllData", cancellationToken: ct);
       if (!response.IsSuccessStatusCode)
         return [];
       return await response.Content.ReadAsByteArrayAsync(ct);
@@ -189,7 +189,7 @@ public class DataService
   {
     try
     {
-      var response = await _sApiHandler.Get(ApiPaths.Data.GET_M_Configuration(_currentApp.Key), cancellationToken: ct);
+      var response = await _httpService.Get(ApiPaths.Data.GET_M_Configuration(_currentApp.Key), cancellationToken: ct);
       if (!response.IsSuccessStatusCode)
       {
         return OfflineConfiguration();
@@ -222,7 +222,7 @@ public class DataService
   {
     try
     {
-      await _sApiHandler.Delete("/{culture}/PubApi/Data/Logs", payload: logsFilter, cancellationToken: ct);
+      await _httpService.Delete("/{culture}/PubApi/Data/Logs", payload: logsFilter, cancellationToken: ct);
     }
     catch (Exception ex)
     {

@@ -1,4 +1,5 @@
 using System.Text.Json;
+using System.Net;
 using Blazor.DownloadFileFast.Interfaces;
 using Landeza.Client.SharedComponents.Helpers;
 using Landeza.Client.SharedComponents.Services;
@@ -28,7 +29,6 @@ public class ExportService<DbType>(
     /// </summary>
     public async Task<WebResult> ExportSingle<T, TKey>(string dbStore, string fileName, TKey id, CancellationToken ct = default)
     {
-        WebResult result = null;
         try
         {
             var payload = await dbStorage.GetFirst<T, TKey>(dbStore, id, ct);
@@ -41,12 +41,12 @@ public class ExportService<DbType>(
         }
         catch (Exception ex)
         {
-            await _loggingService.ProcessError($"Error at export", $"{nameof(ExportService<DbType>)}<{typeof(DbType).Name}>.{nameof(ExportSingle)}<{typeof(T).Name},{typeof(TKey).Name}>({dbStore},{fileName},{id})", ct);
+            await _loggingService.ProcessError("Error at export", $"{nameof(ExportService<DbType>)}<{typeof(DbType).Name}>.{nameof(ExportSingle)}<{typeof(T).Name},{typeof(TKey).Name}>({dbStore},{fileName},{id})", ct);
             // The message is empty; the detail is carried by the exception passed in.
-            return new WebResult().Invalidate("", 400, ex);
+            return new WebResult().Invalidate("", (int)HttpStatusCode.BadRequest, ex);
         }
 
-        return result;
+        return null;
     }
 
     /// <summary>
@@ -55,7 +55,6 @@ public class ExportService<DbType>(
     /// </summary>
     public async Task<WebResult> ExportData<T>(string fileName, T payload, string mimeType = "application/json", CancellationToken ct = default)
     {
-        WebResult result = null;
         try
         {
             var content = payload is byte[] bytes ? bytes : JsonSerializer.SerializeToUtf8Bytes(payload, JsonOptions);
@@ -67,11 +66,11 @@ public class ExportService<DbType>(
         }
         catch (Exception ex)
         {
-            await _loggingService.ProcessError($"Error at export", $"{nameof(ExportService<DbType>)}<{typeof(DbType).Name}>.{nameof(ExportData)}<{typeof(T).Name}>({fileName},payload)", ct);
-            return new WebResult().Invalidate("", 400, ex);
+            await _loggingService.ProcessError("Error at export", $"{nameof(ExportService<DbType>)}<{typeof(DbType).Name}>.{nameof(ExportData)}<{typeof(T).Name}>({fileName},payload)", ct);
+            return new WebResult().Invalidate("", (int)HttpStatusCode.BadRequest, ex);
         }
 
-        return result;
+        return null;
     }
 
     /// <summary>
@@ -79,7 +78,6 @@ public class ExportService<DbType>(
     /// </summary>
     public async Task<WebResult> ExportFile(string fileName, string base64, string mimeType, CancellationToken ct = default)
     {
-        WebResult result = null;
         try
         {
             var content = Convert.FromBase64String(base64);
@@ -91,11 +89,11 @@ public class ExportService<DbType>(
         }
         catch (Exception ex)
         {
-            await _loggingService.ProcessError($"Error at export", $"{nameof(ExportService<DbType>)}<{typeof(DbType).Name}>.{nameof(ExportFile)}({fileName},payload,{mimeType})", ct);
-            return new WebResult().Invalidate("", 400, ex);
+            await _loggingService.ProcessError("Error at export", $"{nameof(ExportService<DbType>)}<{typeof(DbType).Name}>.{nameof(ExportFile)}({fileName},payload,{mimeType})", ct);
+            return new WebResult().Invalidate("", (int)HttpStatusCode.BadRequest, ex);
         }
 
-        return result;
+        return null;
     }
 
     /// <summary>
@@ -104,7 +102,6 @@ public class ExportService<DbType>(
     /// </summary>
     public async Task<WebResult> ExportAll<T>(string dbStore, string fileName, CancellationToken ct = default)
     {
-        WebResult result = null;
         try
         {
             var list = await dbStorage.GetAll<T>(dbStore, ct);
@@ -117,11 +114,11 @@ public class ExportService<DbType>(
         }
         catch (Exception ex)
         {
-            await _loggingService.ProcessError($"Error at export", $"{nameof(ExportService<DbType>)}<{typeof(DbType).Name}>.{nameof(ExportAll)}<{typeof(T).Name}>({dbStore},{fileName})", ct);
-            return new WebResult().Invalidate("", 400, ex);
+            await _loggingService.ProcessError("Error at export", $"{nameof(ExportService<DbType>)}<{typeof(DbType).Name}>.{nameof(ExportAll)}<{typeof(T).Name}>({dbStore},{fileName})", ct);
+            return new WebResult().Invalidate("", (int)HttpStatusCode.BadRequest, ex);
         }
 
-        return result;
+        return null;
     }
 
     /// <summary>

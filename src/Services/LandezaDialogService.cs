@@ -40,8 +40,8 @@ public class LandezaDialogService : ILandezaDialogService
 
         // A result carrying anything other than a PopupAnswer yields the enum's default value, not
         // Cancel.
-        return result.Data is PopupAnswer available
-                   ? available
+        return result.Data is PopupAnswer answer
+                   ? answer
                    : default;
     }
 }

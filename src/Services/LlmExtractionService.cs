@@ -1,3 +1,4 @@
+using System.Net;
 using Landeza.Client.SharedComponents.Helpers;
 using Landeza.Shared;
 
@@ -26,7 +27,7 @@ public class LlmExtractionService : ILlmExtractionService
         // Blank or whitespace-only text is rejected with 400 before any request is sent.
         if (string.IsNullOrWhiteSpace(text))
         {
-            return result.Invalidate("Empty text.", 400);
+            return result.Invalidate("Empty text.", (int)HttpStatusCode.BadRequest);
         }
 
         try
@@ -73,7 +74,7 @@ public class LlmExtractionService : ILlmExtractionService
         {
             await _logger.ProcessError(ex, "LlmExtractionService.Extract", ct);
             return result.Invalidate(
-                "Something went wrong. The details are in the logs under Settings.", 400, ex);
+                "Something went wrong. The details are in the logs under Settings.", (int)HttpStatusCode.BadRequest, ex);
         }
     }
 }

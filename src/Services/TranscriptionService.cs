@@ -1,3 +1,4 @@
+using System.Net;
 using Landeza.Client.SharedComponents.Helpers;
 using Landeza.Shared;
 
@@ -28,7 +29,7 @@ public class TranscriptionService : ITranscriptionService
         // A null or empty byte array is rejected with 400 before any upload.
         if (wavBytes is null || wavBytes.Length == 0)
         {
-            return result.Invalidate("No audio captured.", 400);
+            return result.Invalidate("No audio captured.", (int)HttpStatusCode.BadRequest);
         }
 
         try
@@ -96,7 +97,7 @@ public class TranscriptionService : ITranscriptionService
             // pointing to the logs.
             await _logger.ProcessError(ex, "TranscriptionService.Transcribe", ct);
             return result.Invalidate(
-                "Something went wrong. The details are in the logs under Settings.", 400, ex);
+                "Something went wrong. The details are in the logs under Settings.", (int)HttpStatusCode.BadRequest, ex);
         }
     }
 }

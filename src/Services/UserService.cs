@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Net.Http.Json;
 using System.Threading;
 using System.Threading.Tasks;
@@ -45,7 +46,7 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
                 return result;
             }
             // Data holds a UserForm only on success; callers must cast it back.
-            result.Data = SUtility.Deserialize<Landeza.Shared.User.UserForm>(responseContent, true);
+            result.Data = SUtility.Deserialize<UserForm>(responseContent, true);
             return result;
         }
         catch (Exception ex)
@@ -53,7 +54,7 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
             await _logger.ProcessError(ex, "UserService.GetUser", ct);
             // The fixed message points the user to the logs, while the exception is kept in the
             // result for callers that inspect it.
-            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", 400, ex);
+            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", (int)HttpStatusCode.BadRequest, ex);
         }
     }
     public async Task<WebResult> GetUserSettings(CancellationToken ct = default)
@@ -77,7 +78,7 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
         catch (Exception ex)
         {
             await _logger.ProcessError(ex, "UserService.GetUserSettings", ct);
-            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", 400, ex);
+            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", (int)HttpStatusCode.BadRequest, ex);
         }
     }
     public async Task<WebResult> UpdateUser(UserForm userForm, CancellationToken ct = default)
@@ -88,8 +89,8 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
             var response = await _httpService.Post("/{culture}/PubApi/User/Update", userForm, false, ct);
             if (!response.IsSuccessStatusCode)
             {
-                var _stringResult = await response.Content.ReadAsStringAsync(ct);
-                result = SUtility.Deserialize<WebResult>(_stringResult, true);
+                var stringResult = await response.Content.ReadAsStringAsync(ct);
+                result = SUtility.Deserialize<WebResult>(stringResult, true);
                 await _logger.ProcessError(result.ToString(_localizer), "UserService.UpdateUser", ct);
                 return result;
             }
@@ -99,7 +100,7 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
         catch (Exception ex)
         {
             await _logger.ProcessError(ex, "UserService.UpdateUser", ct);
-            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", 400, ex);
+            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", (int)HttpStatusCode.BadRequest, ex);
         }
     }
     public async Task<WebResult> UpdateUserSettings(ViewUserSettings userSettings, CancellationToken ct = default)
@@ -110,8 +111,8 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
             var response = await _httpService.Post("/{culture}/PubApi/User/UpdateUserSettings", userSettings, false, ct);
             if (!response.IsSuccessStatusCode)
             {
-                var _stringResult = await response.Content.ReadAsStringAsync(ct);
-                result = SUtility.Deserialize<WebResult>(_stringResult, true);
+                var stringResult = await response.Content.ReadAsStringAsync(ct);
+                result = SUtility.Deserialize<WebResult>(stringResult, true);
                 await _logger.ProcessError(result.ToString(_localizer), "UserService.UpdateUserSettings", ct);
                 return result;
             }
@@ -120,7 +121,7 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
         catch (Exception ex)
         {
             await _logger.ProcessError(ex, "UserService.UpdateUserSettings", ct);
-            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", 400, ex);
+            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", (int)HttpStatusCode.BadRequest, ex);
         }
     }
     public async Task<WebResult> UpdateUserPassword(UserPasswordForm userPasswordForm, CancellationToken ct = default)
@@ -131,8 +132,8 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
             var response = await _httpService.Post("/{culture}/PubApi/User/UpdatePassword", userPasswordForm, false, ct);
             if (!response.IsSuccessStatusCode)
             {
-                var _stringResult = await response.Content.ReadAsStringAsync(ct);
-                result = SUtility.Deserialize<WebResult>(_stringResult, true);
+                var stringResult = await response.Content.ReadAsStringAsync(ct);
+                result = SUtility.Deserialize<WebResult>(stringResult, true);
                 await _logger.ProcessError(result.ToString(_localizer), "UserService.UpdateUserPassword", ct);
                 return result;
             }
@@ -141,7 +142,7 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
         catch (Exception ex)
         {
             await _logger.ProcessError(ex, "UserService.UpdateUserPassword", ct);
-            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", 400, ex);
+            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", (int)HttpStatusCode.BadRequest, ex);
         }
     }
 
@@ -154,8 +155,8 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
             var response = await _httpService.PostAnon("/{culture}/PubApi/User/RecoverPassword", passwordRecoveryForm, false, ct);
             if (!response.IsSuccessStatusCode)
             {
-                var _stringResult = await response.Content.ReadAsStringAsync(ct);
-                result = SUtility.Deserialize<WebResult>(_stringResult, true);
+                var stringResult = await response.Content.ReadAsStringAsync(ct);
+                result = SUtility.Deserialize<WebResult>(stringResult, true);
                 await _logger.ProcessError(result.ToString(_localizer), "UserService.RecoverPassword", ct);
                 return result;
             }
@@ -164,7 +165,7 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
         catch (Exception ex)
         {
             await _logger.ProcessError(ex, "UserService.RecoverPassword", ct);
-            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", 400, ex);
+            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", (int)HttpStatusCode.BadRequest, ex);
         }
     }
 
@@ -177,8 +178,8 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
             var response = await _httpService.PostAnon("/{culture}/PubApi/User/IsValidRecoveryCode", recoveryCode, false, ct);
             if (!response.IsSuccessStatusCode)
             {
-                var _stringResult = await response.Content.ReadAsStringAsync(ct);
-                result = SUtility.Deserialize<WebResult>(_stringResult, true);
+                var stringResult = await response.Content.ReadAsStringAsync(ct);
+                result = SUtility.Deserialize<WebResult>(stringResult, true);
                 await _logger.ProcessError(result.ToString(_localizer), "UserService.IsValidRecoveryCode", ct);
                 return result;
             }
@@ -192,7 +193,7 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
         catch (Exception ex)
         {
             await _logger.ProcessError(ex, "UserService.IsValidRecoveryCode", ct);
-            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", 400, ex);
+            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", (int)HttpStatusCode.BadRequest, ex);
         }
     }
 
@@ -206,8 +207,8 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
             var response = await _httpService.PostAnon("/{culture}/PubApi/User/ChangePassword", newPasswordForm, false, ct);
             if (!response.IsSuccessStatusCode)
             {
-                var _stringResult = await response.Content.ReadAsStringAsync(ct);
-                result = SUtility.Deserialize<WebResult>(_stringResult, true);
+                var stringResult = await response.Content.ReadAsStringAsync(ct);
+                result = SUtility.Deserialize<WebResult>(stringResult, true);
                 await _logger.ProcessError(result.ToString(_localizer), "UserService.ChangePassword", ct);
                 return result;
             }
@@ -216,7 +217,7 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
         catch (Exception ex)
         {
             await _logger.ProcessError(ex, "UserService.ChangePassword", ct);
-            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", 400, ex);
+            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", (int)HttpStatusCode.BadRequest, ex);
         }
     }
 
@@ -254,8 +255,8 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
             var response = await _httpService.Delete("/{culture}/PubApi/User/Remove", null, null, false, ct);
             if (!response.IsSuccessStatusCode)
             {
-                var _stringResult = await response.Content.ReadAsStringAsync(ct);
-                result = SUtility.Deserialize<WebResult>(_stringResult, true);
+                var stringResult = await response.Content.ReadAsStringAsync(ct);
+                result = SUtility.Deserialize<WebResult>(stringResult, true);
                 await _logger.ProcessError(result.ToString(_localizer), "UserService.RemoveSelf", ct);
                 return result;
             }
@@ -264,7 +265,7 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
         catch (Exception ex)
         {
             await _logger.ProcessError(ex, "UserService.RemoveSelf", ct);
-            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", 400, ex);
+            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", (int)HttpStatusCode.BadRequest, ex);
         }
     }
 
@@ -283,16 +284,16 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
                 // server's error into it, and it does not log failure statuses.
                 return result.Invalidate(SUtility.Deserialize<WebResult>(stringResult, true));
             }
-            var stringReponse = await response.Content.ReadAsStringAsync(ct);
+            var stringResponse = await response.Content.ReadAsStringAsync(ct);
             // Data is true when the name is already taken; callers should check IsValid before
             // reading it.
-            result.Data = SUtility.Deserialize<bool>(stringReponse, true);
+            result.Data = SUtility.Deserialize<bool>(stringResponse, true);
             return result;
         }
         catch (Exception ex)
         {
             await _logger.ProcessError(ex, "UserService.UserNameExists", ct);
-            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", 400, ex);
+            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", (int)HttpStatusCode.BadRequest, ex);
         }
     }
 
@@ -329,8 +330,8 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
             var response = await _httpService.Post("/{culture}/PubApi/User/Group", userGroup, false, ct);
             if (!response.IsSuccessStatusCode)
             {
-                var _stringResult = await response.Content.ReadAsStringAsync(ct);
-                result = SUtility.Deserialize<WebResult>(_stringResult, true);
+                var stringResult = await response.Content.ReadAsStringAsync(ct);
+                result = SUtility.Deserialize<WebResult>(stringResult, true);
                 await _logger.ProcessError(result.ToString(_localizer), "UserService.UpsertUserGroup", ct);
                 return result;
             }
@@ -339,7 +340,7 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
         catch (Exception ex)
         {
             await _logger.ProcessError(ex, "UserService.UpsertUserGroup", ct);
-            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", 400, ex);
+            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", (int)HttpStatusCode.BadRequest, ex);
         }
     }
 
@@ -361,7 +362,7 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
         catch (Exception ex)
         {
             await _logger.ProcessError(ex, "UserService.DeleteUserGroup", ct);
-            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", 400, ex);
+            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", (int)HttpStatusCode.BadRequest, ex);
         }
     }
 
@@ -393,7 +394,7 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
         catch (Exception ex)
         {
             await _logger.ProcessError(ex, "UserService.BanUser", ct);
-            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", 400, ex);
+            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", (int)HttpStatusCode.BadRequest, ex);
         }
     }
 
@@ -419,7 +420,7 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
         catch (Exception ex)
         {
             await _logger.ProcessError(ex, "UserService.UnbanUser", ct);
-            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", 400, ex);
+            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", (int)HttpStatusCode.BadRequest, ex);
         }
     }
 
@@ -443,7 +444,7 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
         catch (Exception ex)
         {
             await _logger.ProcessError(ex, "UserService.GetUsers", ct);
-            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", 400, ex);
+            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", (int)HttpStatusCode.BadRequest, ex);
         }
     }
 
@@ -469,7 +470,7 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
         catch (Exception ex)
         {
             await _logger.ProcessError(ex, "UserService.GetUsersStats", ct);
-            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", 400, ex);
+            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", (int)HttpStatusCode.BadRequest, ex);
         }
     }
 
@@ -482,8 +483,8 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
             var response = await _httpService.Post("/{culture}/PubApi/User/UpdateUserLimits", payload, false, ct);
             if (!response.IsSuccessStatusCode)
             {
-                var _stringResult = await response.Content.ReadAsStringAsync(ct);
-                result = SUtility.Deserialize<WebResult>(_stringResult, true);
+                var stringResult = await response.Content.ReadAsStringAsync(ct);
+                result = SUtility.Deserialize<WebResult>(stringResult, true);
                 await _logger.ProcessError(result.ToString(_localizer), "UserService.UpdateUserLimits", ct);
                 return result;
             }
@@ -492,7 +493,7 @@ public class UserService(IHttpService httpService, ILoggingService logger, Coale
         catch (Exception ex)
         {
             await _logger.ProcessError(ex, "UserService.UpdateUserLimits", ct);
-            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", 400, ex);
+            return result.Invalidate("Something went wrong. The details are in the logs under Settings.", (int)HttpStatusCode.BadRequest, ex);
         }
     }
 }

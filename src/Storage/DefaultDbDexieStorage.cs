@@ -39,7 +39,7 @@ namespace Landeza.Client.SharedComponents.Storage
             {
                 logger.LogInformation($"GetMaxKey<{typeof(TKey).Name}>({dbStore})");
                 // An unknown store name returns default for TKey without any database access.
-                TKey? result = dbStore switch
+                return dbStore switch
                 {
                     "ClientsLogs" => (TKey)(object)(await db.ClientsLogs.PrimaryKeys(ct)).Max(),
 
@@ -53,7 +53,6 @@ namespace Landeza.Client.SharedComponents.Storage
 
                     _ => default,
                 };
-                return result;
             }
             catch (Exception exception)
             {
@@ -203,7 +202,7 @@ namespace Landeza.Client.SharedComponents.Storage
             {
                 logger.LogInformation($"GetAll<{typeof(T).Name}>({dbStore})");
 
-                var result = dbStore switch
+                return dbStore switch
                 {
                     "ClientsLogs" => await this.db.ClientsLogs.ToList(ct) as List<T> ?? new List<T>(),
 
@@ -218,8 +217,6 @@ namespace Landeza.Client.SharedComponents.Storage
                     _ => new List<T>(),
 
                 };
-
-                return result;
             }
             catch (Exception exception)
             {
@@ -241,7 +238,7 @@ namespace Landeza.Client.SharedComponents.Storage
             {
                 logger.LogInformation($"GetFirst<{typeof(T).Name},{typeof(TKey).Name}>({dbStore},{key})");
 
-                T? result = dbStore switch
+                return dbStore switch
                 {
                     "ClientsLogs" => (T?)(object)await this.db.ClientsLogs.Get(int.Parse(key.ToString()), ct),
 
@@ -256,8 +253,6 @@ namespace Landeza.Client.SharedComponents.Storage
                     _ => default,
 
                 };
-
-                return result;
             }
             catch (Exception exception)
             {
@@ -274,7 +269,7 @@ namespace Landeza.Client.SharedComponents.Storage
             try
             {
                 logger.LogInformation($"UpsertOne<{typeof(T).Name}>({dbStore},value)");
-                object? r = dbStore switch
+                object? putResult = dbStore switch
                 {
                     "ClientsLogs" => await this.db.ClientsLogs.Put(value as ClientLogs, ct),
 
@@ -288,10 +283,10 @@ namespace Landeza.Client.SharedComponents.Storage
 
                     _ => null,
                 };
-                logger.LogInformation($"UpsertOne<{typeof(T).Name}>({dbStore},value) => {r}");
+                logger.LogInformation($"UpsertOne<{typeof(T).Name}>({dbStore},value) => {putResult}");
                 // Success means Put returned a non-null key; an unknown store name gives null and
                 // false.
-                return r != null;
+                return putResult != null;
             }
             catch (Exception exception)
             {
@@ -312,7 +307,7 @@ namespace Landeza.Client.SharedComponents.Storage
             try
             {
                 logger.LogInformation($"UpsertMany<{typeof(T).Name}>({dbStore},value)");
-                object? r = dbStore switch
+                object? putResult = dbStore switch
                 {
                     "ClientsLogs" => await this.db.ClientsLogs.BulkPut(value as IEnumerable<ClientLogs>, ct),
 
@@ -326,9 +321,9 @@ namespace Landeza.Client.SharedComponents.Storage
 
                     _ => null,
                 };
-                logger.LogInformation($"UpsertMany<{typeof(T).Name}>({dbStore},value) => {r}");
+                logger.LogInformation($"UpsertMany<{typeof(T).Name}>({dbStore},value) => {putResult}");
                 // An unknown store name yields null here and the method returns false.
-                return r != null;
+                return putResult != null;
             }
             catch (Exception exception)
             {
@@ -362,8 +357,7 @@ namespace Landeza.Client.SharedComponents.Storage
                     _ => null,
                 };
 
-                bool isFoundDeleteTask = false;
-                isFoundDeleteTask = deleteTask != null;
+                bool isFoundDeleteTask = deleteTask != null;
                 if (isFoundDeleteTask)
                 {
                     await deleteTask!;
@@ -430,7 +424,7 @@ namespace Landeza.Client.SharedComponents.Storage
                 }
 
                 // Add new entry
-                var kv = await this.db.ClientsLogs.Add(new ClientLogs()
+                var newKey = await this.db.ClientsLogs.Add(new ClientLogs()
                 {
                     Where = where,
                     Exception = new ClientLogException()
@@ -446,7 +440,7 @@ namespace Landeza.Client.SharedComponents.Storage
                     }
                 }, ct);
                 // The key is logged so a stored entry can be matched with the console output.
-                logger.LogInformation($"{nameof(AddLog)}() add logs result = {kv}, where {where}");
+                logger.LogInformation($"{nameof(AddLog)}() add logs result = {newKey}, where {where}");
             }
             catch (Exception exceptionLog)
             {
@@ -494,13 +488,13 @@ namespace Landeza.Client.SharedComponents.Storage
                 }
 
                 // Add new entry
-                var kv = await this.db.ClientsLogs.Add(new ClientLogs()
+                var newKey = await this.db.ClientsLogs.Add(new ClientLogs()
                 {
                     Where = where,
                     Exception = null,
                     WarningMessage = message
                 }, ct);
-                logger.LogInformation($"{nameof(AddLog)}() add logs result = {kv}, where {where}");
+                logger.LogInformation($"{nameof(AddLog)}() add logs result = {newKey}, where {where}");
             }
             catch (Exception exceptionLog)
             {

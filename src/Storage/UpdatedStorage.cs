@@ -144,8 +144,7 @@ public class UpdatedStorage<DbType> : IUpdatedStorage<DbType> where DbType : IDb
     public async ValueTask<T?> GetLocal<T>(string store
         , CancellationToken ct = default) where T : class 
     {
-        var fromMemoryCache = _memoryCache.Get(store);
-        T? data = fromMemoryCache as T;
+        T? data = _memoryCache.Get(store) as T;
 
         // A cached value of another type also counts as a miss here and gets overwritten from
         // local storage.
@@ -183,8 +182,7 @@ public class UpdatedStorage<DbType> : IUpdatedStorage<DbType> where DbType : IDb
     /// </summary>
     public T? GetLocalSync<T>(string store) where T : class 
     {
-        var fromMemoryCache = _memoryCache.Get(store);
-        T? data = fromMemoryCache as T;
+        T? data = _memoryCache.Get(store) as T;
 
         if (data is null)
         {
