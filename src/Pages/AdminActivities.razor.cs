@@ -296,14 +296,13 @@ public class AdminActivities : LocalizableComponentBase
 		CascadingState.MainLayout?.Refresh(SuperAppAdminNavigation.Items, false, true);
 		// Show the locally cached list first so the grid has rows while the server request runs;
 		// the fresh list replaces it in ReloadStats.
-		List<ViewUserStats> cachedUserStats = await UpdatedStorage.GetAll<ViewUserStats>("UserStatsCacheOnly");
-		viewUsersStats = cachedUserStats;
+		viewUsersStats = await UpdatedStorage.GetAll<ViewUserStats>("UserStatsCacheOnly");
 		// Cached rows keep the IsOpen and IsEditLimitsOpen flags they were saved with, so every
 		// detail panel is closed again on page entry.
-		foreach (ViewUserStats viewUserStats in viewUsersStats)
+		foreach (ViewUserStats userStats in viewUsersStats)
 		{
-			viewUserStats.IsOpen = false;
-			viewUserStats.IsEditLimitsOpen = false;
+			userStats.IsOpen = false;
+			userStats.IsEditLimitsOpen = false;
 		}
 		await ReloadStats();
 	}
@@ -339,9 +338,9 @@ public class AdminActivities : LocalizableComponentBase
 		// accounts yet" state and is also written to the cache.
 		IEnumerable<ViewUserStats> users = webResult.Data as IEnumerable<ViewUserStats> ?? [];
 		viewUsersStats = users.ToList();
-		foreach (ViewUserStats viewUserStats in viewUsersStats)
+		foreach (ViewUserStats userStats in viewUsersStats)
 		{
-			viewUserStats.IsOpen = openUserIds.Contains(viewUserStats.UserId);
+			userStats.IsOpen = openUserIds.Contains(userStats.UserId);
 		}
 		// The cache is written after IsOpen is restored, so open rows are stored as open;
 		// OnInitializedAsync clears that again on the next visit.

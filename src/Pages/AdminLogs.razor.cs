@@ -56,8 +56,7 @@ public partial class AdminLogs : LocalizableComponentBase
 
         try
         {
-            PrivateCacheData privateCacheData = await UpdatedStorage.GetLocal<PrivateCacheData>("PrivateCacheData");
-            this.privateCacheData = privateCacheData;
+            privateCacheData = await UpdatedStorage.GetLocal<PrivateCacheData>("PrivateCacheData");
 
             if (CascadingState.State.IsOnline)
             {

@@ -38,24 +38,24 @@ public class Login : LoginBase
 		__builder.AddMarkupContent(3, "\n\n");
 
 		__builder.OpenComponent<MainContainer>(4);
-		__builder.AddAttribute(5, "ChildContent", (RenderFragment)(__ => {
+		__builder.AddAttribute(5, "ChildContent", (RenderFragment)(__builder2 => {
 			// A substring check on the full URI, so any address containing "/recover-password",
 			// including in its query, shows the recovery form.
 			if (Navigation.Uri.Contains("/recover-password")) {
-				__.OpenComponent<LoginEmbeddedForm>(6);
-				__.AddComponentParameter(7, "PasswordRecoveryForm", passwordRecoveryForm);
-				__.AddComponentParameter(8, "IsRegistrationFormOpen", false);
-				__.CloseComponent();
+				__builder2.OpenComponent<LoginEmbeddedForm>(6);
+				__builder2.AddComponentParameter(7, "PasswordRecoveryForm", passwordRecoveryForm);
+				__builder2.AddComponentParameter(8, "IsRegistrationFormOpen", false);
+				__builder2.CloseComponent();
 
 				return;
 			}
 
-			__.OpenComponent<LoginEmbeddedForm>(9);
-			__.AddComponentParameter(10, "LoginSignupForm", loginForm);
+			__builder2.OpenComponent<LoginEmbeddedForm>(9);
+			__builder2.AddComponentParameter(10, "LoginSignupForm", loginForm);
 			// Every route except recovery opens with the login/sign-up form and registration
 			// enabled.
-			__.AddComponentParameter(11, "IsRegistrationFormOpen", true);
-			__.CloseComponent();
+			__builder2.AddComponentParameter(11, "IsRegistrationFormOpen", true);
+			__builder2.CloseComponent();
 		}));
 		__builder.CloseComponent();
 	}

@@ -179,7 +179,7 @@ public class Scan : LocalizableComponentBase
             // Only users passing the "isAdmin" policy see the raw device id under the preview.
             builder.OpenComponent<AuthorizeView>(6);
             builder.AddAttribute(7, "Policy", "isAdmin");
-            builder.AddAttribute(8, "ChildContent", (RenderFragment<AuthenticationState>)(debugInputDevice => debug =>
+            builder.AddAttribute(8, "ChildContent", (RenderFragment<AuthenticationState>)(authState => debug =>
             {
                 debug.OpenElement(9, "p");
                 debug.AddAttribute(10, "class", "tw:text-xxs tw:text-on-surface-variant tw:px-3");
@@ -708,14 +708,14 @@ public class Scan : LocalizableComponentBase
     /// <summary>
     /// Receives the QR image as an IBrowserFile from the file picker and decodes it.
     /// </summary>
-    private async Task ReadFileQrCode(IBrowserFile e)
+    private async Task ReadFileQrCode(IBrowserFile file)
     {
         IsDisabled = true;
 
         // The file is read with a limit of 512000 bytes (500 KiB). A larger picture makes the
         // stream throw when it is opened, and the error is logged in
         // StartDecodeBarcodeFromStreamAsync.
-        await StartDecodeBarcodeFromStreamAsync(e);
+        await StartDecodeBarcodeFromStreamAsync(file);
 
         // This only clears the flag once decoding has been handed to JavaScript. The result
         // arrives later in QrCodeDecodeResult, which sets and clears the flag again.

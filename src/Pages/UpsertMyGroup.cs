@@ -100,7 +100,7 @@ __builder2.AddAttribute(17, "ChildContent", (Microsoft.AspNetCore.Components.Ren
 __builder3.OpenElement(18, "div");
 __builder3.OpenComponent<MudBlazor.MudTextField<string>>(19);
 __builder3.AddComponentParameter(20, "autocomplete", "off");
-__builder3.AddComponentParameter(21, "id", "AddDiscussionFormTitle");
+__builder3.AddComponentParameter(21, "id", "UpsertMyGroupName");
 __builder3.AddComponentParameter(22, "Label", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>((Localizer["Name"])));
 __builder3.AddComponentParameter(23, "Variant", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<MudBlazor.Variant>(MudC.InputVariant));
 __builder3.AddComponentParameter(24, "Margin", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<MudBlazor.Margin>(MudC.InputMargin));

@@ -75,7 +75,7 @@ public class GroupsTests : AppTestContext
         await SignedInWith(("Old", [m[0]]));
         var page = Page();
         Button("Add group").Click();
-        page.Find("#AddDiscussionFormTitle").Change("Friends");
+        page.Find("#UpsertMyGroupName").Change("Friends");
         page.Find("#UsernameSearch").Input($"{m[1]}, {m[2]}");
         await page.Find("#UsernameSearch").KeyDownAsync(new KeyboardEventArgs { Key = "Enter" });
         page.WaitForAssertion(() => Assert.Equal(2, page.FindAll("button[aria-label='Remove user']").Count));
@@ -86,7 +86,7 @@ public class GroupsTests : AppTestContext
         Assert.Equal(new[] { m[0], m[1] }.Order(), ServerGroups().Single(g => g.Name == "Friends").MemberIds.Select(id => BackendStore.FindById(id)!.UserName).Order());
 
         page.FindAll("button[aria-label='Edit group']")[Cards(page).ToList().IndexOf("Friends")].Click();
-        page.Find("#AddDiscussionFormTitle").Change("Best friends");
+        page.Find("#UpsertMyGroupName").Change("Best friends");
         page.FindAll("input[type=checkbox]").Single(c => c.ParentElement!.ParentElement!.TextContent.Contains(m[0])).Change(false);
         await page.Find("form").SubmitAsync();
         page.WaitForAssertion(() => Assert.Equal(["Best friends", "Old"], Cards(page).Order()));
@@ -131,7 +131,7 @@ public class GroupsTests : AppTestContext
         Button("Add group").Click();
         await page.Find("form").SubmitAsync();
         page.WaitForAssertion(() => Assert.Contains("The Group name field is required.", page.Markup));
-        page.Find("#AddDiscussionFormTitle").Change("Old");
+        page.Find("#UpsertMyGroupName").Change("Old");
         await page.Find("form").SubmitAsync();
         page.WaitForAssertion(() => Assert.Contains("A group named 'Old' already exists.", page.Markup));
         page.Find("#UsernameSearch").Input("nobody-here");

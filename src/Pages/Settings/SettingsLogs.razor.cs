@@ -28,8 +28,7 @@ public class SettingsLogsBase : LocalizableComponentBase, IDisposable
 
 		try {
 			// The store name "ClientsLogs" must match the table the logging side writes to.
-			var buffer = await UpdatedStorage.DbStorage.GetAll<ClientLogs>("ClientsLogs");
-			MainLogs = buffer;
+			MainLogs = await UpdatedStorage.DbStorage.GetAll<ClientLogs>("ClientsLogs");
 		}
 		catch (Exception ex) {
 			await Logger.ProcessError(ex, nameof(SettingsLogs) + ".OnInitializedAsync");
@@ -56,8 +55,7 @@ public class SettingsLogsBase : LocalizableComponentBase, IDisposable
 		try
 		{
 			IsDisabled = true;
-			var buffer = await UpdatedStorage.DbStorage.GetAll<ClientLogs>("ClientsLogs");
-			MainLogs = buffer;
+			MainLogs = await UpdatedStorage.DbStorage.GetAll<ClientLogs>("ClientsLogs");
 			IsDisabled = false;
 			StateHasChanged();
 		}
