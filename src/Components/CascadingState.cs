@@ -33,7 +33,7 @@ public class CascadingState : ComponentBase, IAsyncDisposable
     private ILogger<CascadingState> LocalLogger { get; set; } = null!;
 
     [Inject]
-    protected IAuthenticationService AuthState { get; set; } = null!;
+    protected IAuthenticationService AuthenticationService { get; set; } = null!;
 
     [Inject]
     protected IUpdatedStorage<DefaultDbDexieStorage> UpdatedStorage { get; set; } = null!;
@@ -283,8 +283,7 @@ public class CascadingState : ComponentBase, IAsyncDisposable
             // The cached configuration is applied first, else the descriptor's default. It is
             // replaced only by a server copy flagged IsOnlineSynced, so offline starts keep the last
             // synced settings.
-            Landeza.Shared.ClientConfiguration cachedClientConfiguration = await UpdatedStorage.GetLocal<Landeza.Shared.ClientConfiguration>("ClientConfiguration");
-            ClientConfiguration = cachedClientConfiguration ?? Descriptor.DefaultConfiguration();
+            ClientConfiguration = await UpdatedStorage.GetLocal<Landeza.Shared.ClientConfiguration>("ClientConfiguration") ?? Descriptor.DefaultConfiguration();
 
             Landeza.Shared.ClientConfiguration clientConfiguration = await DataService.GetClientConfiguration(default);
             if (clientConfiguration.IsOnlineSynced)
@@ -308,8 +307,7 @@ public class CascadingState : ComponentBase, IAsyncDisposable
 
             if (PublicCache.CurrentLanguageCode is null)
             {
-                PublicCacheData publicCacheData = await UpdatedStorage.GetLocal<PublicCacheData>("PublicCacheData");
-                PublicCache = publicCacheData ?? PublicCache;
+                PublicCache = await UpdatedStorage.GetLocal<PublicCacheData>("PublicCacheData") ?? PublicCache;
             }
 
             // Online status is settled before the JS reference is handed over, so JS callbacks
@@ -376,8 +374,7 @@ public class CascadingState : ComponentBase, IAsyncDisposable
 
     public async Task ManualCheckIfOnline()
     {
-        bool isOnline = await DataService.Ping();
-        await UpdateIsOnline(isOnline);
+        await UpdateIsOnline(await DataService.Ping());
     }
 
     public void RefreshCurrentApps() => StateHasChanged();
@@ -408,14 +405,13 @@ public class CascadingState : ComponentBase, IAsyncDisposable
     {
         try
         {
-            bool latestOnlineState = isOnline;
             // Acts only on a change of state. Going offline starts pinging and marks the
             // configuration unsynced. Coming back online stops pinging unless the public cache
             // asks for it, then refetches the configuration if it is still unsynced.
-            if (latestOnlineState != state.IsOnline)
+            if (isOnline != state.IsOnline)
             {
-                State = new OnlineState { StateHasChanged = true, IsOnline = latestOnlineState };
-                if (!latestOnlineState)
+                State = new OnlineState { StateHasChanged = true, IsOnline = isOnline };
+                if (!isOnline)
                 {
                     Status.StartStopOnlinePing(start: true);
                     ClientConfiguration.IsOnlineSynced = false;
@@ -426,7 +422,7 @@ public class CascadingState : ComponentBase, IAsyncDisposable
                     Status.StartStopOnlinePing(start: false);
                 }
 
-                if (latestOnlineState && !ClientConfiguration.IsOnlineSynced)
+                if (isOnline && !ClientConfiguration.IsOnlineSynced)
                 {
                     Landeza.Shared.ClientConfiguration clientConfiguration = await DataService.GetClientConfiguration(default);
                     if (clientConfiguration.IsOnlineSynced)

@@ -42,7 +42,7 @@ public class LoginEmbeddedForm : LocalizableComponentBase, IDisposable
 	protected string Error = null!;
 	protected string RecoveryError = null!;
 	protected string RecoverySuccess = null!;
-	protected bool LoginClick = false;
+	protected bool IsLogin = false;
 	protected bool IsRecoveryButtonLoading = false;
 	protected bool IsPasswordVisible = false;
 
@@ -50,7 +50,7 @@ public class LoginEmbeddedForm : LocalizableComponentBase, IDisposable
 	{
 		builder.OpenComponent<MudStack>(0);
 		builder.AddComponentParameter(1, "Row", true);
-		builder.AddComponentParameter(2, "AlignItems", (AlignItems?)AlignItems.Center);
+		builder.AddComponentParameter(2, "AlignItems", AlignItems.Center);
 		builder.AddComponentParameter(3, "Spacing", 0);
 		builder.AddComponentParameter(4, "Class", "tw:mx-auto tw:h-full tw:w-full tw:max-w-prose");
 		builder.AddAttribute(5, "ChildContent", (RenderFragment)(content =>
@@ -71,7 +71,7 @@ public class LoginEmbeddedForm : LocalizableComponentBase, IDisposable
 	{
 		builder.OpenComponent<EditForm>(6);
 		builder.AddComponentParameter(7, "class", "tw:flex tw:w-full tw:flex-col tw:gap-2 tw:md:gap-3 tw:p-2 tw:md:p-3");
-		builder.AddComponentParameter(8, "Model", (object)LoginSignupForm);
+		builder.AddComponentParameter(8, "Model", LoginSignupForm);
 		builder.AddComponentParameter(9, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, LoginSignup));
 		builder.AddAttribute(10, "ChildContent", (RenderFragment<EditContext>)(context => form =>
 		{
@@ -98,7 +98,7 @@ public class LoginEmbeddedForm : LocalizableComponentBase, IDisposable
 			form.AddAttribute(28, "class", "tw:w-full");
 			form.OpenComponent<MudStack>(29);
 			form.AddComponentParameter(30, "Row", true);
-			form.AddComponentParameter(31, "AlignItems", (AlignItems?)AlignItems.Center);
+			form.AddComponentParameter(31, "AlignItems", AlignItems.Center);
 			form.AddComponentParameter(32, "Spacing", 3);
 			form.AddComponentParameter(33, "Class", "tw:md:gap-4");
 			form.AddAttribute(34, "ChildContent", (RenderFragment)(row =>
@@ -139,8 +139,8 @@ public class LoginEmbeddedForm : LocalizableComponentBase, IDisposable
 			form.OpenComponent<MudStack>(60);
 			form.AddComponentParameter(61, "Row", true);
 			form.AddComponentParameter(62, "Breakpoint", Breakpoint.SmAndDown);
-			form.AddComponentParameter(63, "Justify", (Justify?)Justify.Center);
-			form.AddComponentParameter(64, "AlignItems", (AlignItems?)AlignItems.Center);
+			form.AddComponentParameter(63, "Justify", Justify.Center);
+			form.AddComponentParameter(64, "AlignItems", AlignItems.Center);
 			form.AddComponentParameter(65, "Spacing", 3);
 			form.AddComponentParameter(66, "Class", "tw:md:gap-4");
 			form.AddAttribute(67, "ChildContent", (RenderFragment)(row =>
@@ -153,7 +153,7 @@ public class LoginEmbeddedForm : LocalizableComponentBase, IDisposable
 				{
 					var navItem = layout.navItems[layout.CurrentNavIndex];
 					row.OpenComponent<SButton>(68);
-					// The click sets LoginClick before OnValidSubmit runs LoginSignup.
+					// The click sets IsLogin before OnValidSubmit runs LoginSignup.
 					row.AddComponentParameter(69, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, SetLoginOrSignup));
 					row.AddComponentParameter(70, "BtnType", ButtonType.Submit);
 					row.AddComponentParameter(71, "Label", (string)Localizer[navItem.Label]);
@@ -172,7 +172,7 @@ public class LoginEmbeddedForm : LocalizableComponentBase, IDisposable
 		builder.OpenComponent<EditForm>(74);
 		builder.AddComponentParameter(75, "class", "tw:w-full tw:p-2 tw:md:p-3");
 		builder.AddComponentParameter(76, "id", "tryRecoveryPassword");
-		builder.AddComponentParameter(77, "Model", (object)PasswordRecoveryForm);
+		builder.AddComponentParameter(77, "Model", PasswordRecoveryForm);
 		builder.AddComponentParameter(78, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, TryRecoverPassword));
 		builder.AddAttribute(79, "ChildContent", (RenderFragment<EditContext>)(context => form =>
 		{
@@ -236,8 +236,8 @@ public class LoginEmbeddedForm : LocalizableComponentBase, IDisposable
 
 			form.OpenComponent<MudStack>(125);
 			form.AddComponentParameter(126, "Row", true);
-			form.AddComponentParameter(127, "Justify", (Justify?)Justify.Center);
-			form.AddComponentParameter(128, "AlignItems", (AlignItems?)AlignItems.Center);
+			form.AddComponentParameter(127, "Justify", Justify.Center);
+			form.AddComponentParameter(128, "AlignItems", AlignItems.Center);
 			form.AddComponentParameter(129, "Spacing", 0);
 			form.AddAttribute(130, "ChildContent", (RenderFragment)(row =>
 			{
@@ -279,7 +279,7 @@ public class LoginEmbeddedForm : LocalizableComponentBase, IDisposable
 	{
 		string relativePath = Navigation.ToBaseRelativePath(Navigation.Uri).Split('?', '#')[0]
 			.Trim('/');
-		LoginClick = relativePath switch
+		IsLogin = relativePath switch
 		{
 			"" => true,
 			"login" => true,
@@ -297,17 +297,17 @@ public class LoginEmbeddedForm : LocalizableComponentBase, IDisposable
 			if (!CascadingState.State.IsOnline) return;
 
 			// Runs again here because the form can be submitted without the button's click
-			// handler, for example by pressing Enter. In that case LoginClick would still hold its
+			// handler, for example by pressing Enter. In that case IsLogin would still hold its
 			// old value.
 			SetLoginOrSignup();
 
-			var result = null as Landeza.Shared.WebResult;
+			Landeza.Shared.WebResult result;
 			// Both paths send the light colour index and the dark-mode flag. Only sign-up also
 			// sends the dark colour and the system-theming preference, because sign-up creates the
 			// stored theme.
 			LoginSignupForm.LightThemeIndexColour = CascadingState.Theme.LightThemeIndexColour;
 			LoginSignupForm.ThemeIsDarkMode = CascadingState.Theme.ThemeIsDarkMode;
-			if (LoginClick)
+			if (IsLogin)
 			{
 				result = await AuthenticationService.Login(LoginSignupForm);
 			}

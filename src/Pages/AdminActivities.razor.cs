@@ -83,7 +83,7 @@ public class AdminActivities : LocalizableComponentBase
 				__builder3.AddMarkupContent(29, "\n\n\t\t");
 				__builder3.OpenComponent<MudStack>(30);
 				__builder3.AddComponentParameter(31, "Row", true);
-				__builder3.AddComponentParameter(32, "AlignItems", (AlignItems?)AlignItems.Center);
+				__builder3.AddComponentParameter(32, "AlignItems", AlignItems.Center);
 				__builder3.AddComponentParameter(33, "Spacing", 2);
 				__builder3.AddComponentParameter(34, "Class", "tw:w-full");
 				__builder3.AddAttribute(35, "ChildContent", (RenderFragment)(__builder4 =>

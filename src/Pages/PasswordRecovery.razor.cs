@@ -148,7 +148,7 @@ public class PasswordRecovery : PasswordRecoveryBase
 
         form.OpenComponent<MudStack>(66);
         form.AddComponentParameter(67, "Row", true);
-        form.AddComponentParameter(68, "Justify", (Justify?)Justify.Center);
+        form.AddComponentParameter(68, "Justify", Justify.Center);
         form.AddComponentParameter(69, "Spacing", 0);
         form.AddComponentParameter(70, "Class", "tw:w-full");
         form.AddAttribute(71, "ChildContent", (RenderFragment)BuildSubmitButton);

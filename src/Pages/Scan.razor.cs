@@ -30,7 +30,7 @@ public class Scan : LocalizableComponentBase
     private IAppShell AppShell { get; set; } = null!;
 
     [Inject]
-    private IAuthenticationService AuthState { get; set; } = null!;
+    private IAuthenticationService AuthenticationService { get; set; } = null!;
 
     [Inject]
     private AppStatusService Status { get; set; } = null!;
@@ -448,7 +448,7 @@ public class Scan : LocalizableComponentBase
         // PrivateCacheData is read once per page load. A cached-invitation check in FindSharedItem
         // sees this snapshot.
         PrivateCacheData = await UpdatedStorage.GetLocal<PrivateCacheData>("PrivateCacheData");
-        IsAuthenticated = await AuthState.IsAuthenticated();
+        IsAuthenticated = await AuthenticationService.IsAuthenticated();
         IsScanEnabled = CascadingState.PublicCache.IsScanOnByDefault;
         IsMobile = await Status.IsMobileMedia();
         // Offline, the submit button starts disabled and FindSharedItem returns early.

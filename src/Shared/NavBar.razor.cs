@@ -212,7 +212,7 @@ public class NavBar : LocalizableComponentBase, IDisposable
 	{
 		builder.OpenComponent<MudStack>(0);
 		builder.AddComponentParameter(1, "Row", true);
-		builder.AddComponentParameter(2, "AlignItems", (AlignItems?)AlignItems.Center);
+		builder.AddComponentParameter(2, "AlignItems", AlignItems.Center);
 		builder.AddComponentParameter(3, "Spacing", 2);
 		builder.AddComponentParameter(4, "ChildContent", (RenderFragment)(brand =>
 		{
@@ -240,7 +240,7 @@ public class NavBar : LocalizableComponentBase, IDisposable
 
 		builder.OpenComponent<MudStack>(5);
 		builder.AddComponentParameter(6, "Row", true);
-		builder.AddComponentParameter(7, "AlignItems", (AlignItems?)AlignItems.Center);
+		builder.AddComponentParameter(7, "AlignItems", AlignItems.Center);
 		builder.AddComponentParameter(8, "Spacing", 2);
 		builder.AddComponentParameter(9, "ChildContent", (RenderFragment)RenderUserStatus);
 		builder.CloseComponent();

@@ -48,7 +48,7 @@ public class SButtonDropdown : ComponentBase
         builder.OpenComponent<MudMenu>(0);
         // The menu anchors at the activator's bottom-right and grows down from its own top-right.
         // This keeps it right-aligned under the button.
-        builder.AddComponentParameter(1, "AnchorOrigin", (Origin?)Origin.BottomRight);
+        builder.AddComponentParameter(1, "AnchorOrigin", Origin.BottomRight);
         builder.AddComponentParameter(2, "TransformOrigin", Origin.TopRight);
         builder.AddComponentParameter(3, "Dense", true);
         builder.AddComponentParameter(4, "PopoverClass", "surface-card tw:w-56 tw:overflow-hidden tw:shadow-ambient");

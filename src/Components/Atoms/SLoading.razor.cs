@@ -18,8 +18,8 @@ public class SLoading : ComponentBase
     {
         __builder.OpenComponent<MudBlazor.MudStack>(0);
         __builder.AddComponentParameter(1, "Row", true);
-        __builder.AddComponentParameter(2, "Justify", (MudBlazor.Justify?)MudBlazor.Justify.Center);
-        __builder.AddComponentParameter(3, "AlignItems", (MudBlazor.AlignItems?)MudBlazor.AlignItems.Center);
+        __builder.AddComponentParameter(2, "Justify", MudBlazor.Justify.Center);
+        __builder.AddComponentParameter(3, "AlignItems", MudBlazor.AlignItems.Center);
         __builder.AddComponentParameter(4, "Spacing", 0);
         // Fill picks full height or a small vertical padding. Caller classes come after either
         // one. When Class is null, the string just ends with a trailing space.

@@ -105,7 +105,7 @@ public class TagsInput : LocalizableComponentBase
 
         builder.OpenComponent<MudStack>(10);
         builder.AddComponentParameter(11, "Row", true);
-        builder.AddComponentParameter(12, "AlignItems", (AlignItems?)AlignItems.Center);
+        builder.AddComponentParameter(12, "AlignItems", AlignItems.Center);
         builder.AddComponentParameter(13, "Spacing", 2);
         builder.AddAttribute(14, "ChildContent", (RenderFragment)RenderTagEntry);
         builder.CloseComponent();

@@ -377,8 +377,7 @@ namespace Landeza.Client.SharedComponents.Components.Inputs
 
             try
             {
-                StopResult? stop = await _module!.InvokeAsync<StopResult>("stop");
-                _stop = stop;
+                _stop = await _module!.InvokeAsync<StopResult>("stop");
                 // Zero bytes, as well as a null result, means nothing was recorded; the form goes
                 // back to Idle rather than sending empty audio for transcription.
                 if (_stop is null || _stop.OriginalBytes == 0)
@@ -426,8 +425,7 @@ namespace Landeza.Client.SharedComponents.Components.Inputs
                 // Only now: the Processing view removes the file input the stream reads from.
                 _state = FormState.Processing;
                 StateHasChanged();
-                StopResult? stop = await _module!.InvokeAsync<StopResult>("loadBlob", bytes, file.ContentType);
-                _stop = stop;
+                _stop = await _module!.InvokeAsync<StopResult>("loadBlob", bytes, file.ContentType);
                 if (_stop is null || _stop.OriginalBytes == 0)
                 {
                     _error = Localizer["No audio captured."];
@@ -451,8 +449,7 @@ namespace Landeza.Client.SharedComponents.Components.Inputs
         /// </summary>
         private async Task TranscribeCurrentBlob()
         {
-            ProcessResult? proc = await _module!.InvokeAsync<ProcessResult>("process");
-            _proc = proc;
+            _proc = await _module!.InvokeAsync<ProcessResult>("process");
             // A missing or empty WAV means decoding failed, so nothing is uploaded.
             if (_proc is null || _proc.Wav is null || _proc.Wav.Length == 0)
             {
@@ -461,10 +458,10 @@ namespace Landeza.Client.SharedComponents.Components.Inputs
                 return;
             }
 
-            DateTimeOffset swStart = DateTimeOffset.UtcNow;
+            DateTimeOffset transcribeStartedAt = DateTimeOffset.UtcNow;
             WebResult result = await TranscriptionService.Transcribe(_proc.Wav, Language);
             // Wall-clock round trip of the transcription call only, shown as RTT to admins.
-            _uploadMs = (DateTimeOffset.UtcNow - swStart).TotalMilliseconds;
+            _uploadMs = (DateTimeOffset.UtcNow - transcribeStartedAt).TotalMilliseconds;
 
             if (result.IsInvalid)
             {
@@ -559,8 +556,7 @@ namespace Landeza.Client.SharedComponents.Components.Inputs
             {
                 try
                 {
-                    double duration = await _module.InvokeAsync<double>("getDurationMs");
-                    _playbackDurationMs = duration;
+                    _playbackDurationMs = await _module.InvokeAsync<double>("getDurationMs");
                 }
                 catch { }
             }

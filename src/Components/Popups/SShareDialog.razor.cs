@@ -110,7 +110,7 @@ public class SShareDialog : ComponentBase
         {
             content.OpenComponent<MudStack>(6);
             content.AddComponentParameter(7, "Spacing", 3);
-            content.AddComponentParameter(8, "AlignItems", (AlignItems?)AlignItems.Center);
+            content.AddComponentParameter(8, "AlignItems", AlignItems.Center);
             content.AddComponentParameter(9, "Class", "tw:w-full");
             content.AddAttribute(10, "ChildContent", (RenderFragment)(stack =>
             {

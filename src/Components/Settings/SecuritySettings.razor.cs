@@ -89,7 +89,7 @@ public class SecuritySettings : LocalizableComponentBase
             content.AddAttribute(21, "ChildContent", (RenderFragment)(stack =>
             {
                 stack.OpenComponent<EditForm>(22);
-                stack.AddComponentParameter(23, "Model", (object)UserPasswordForm);
+                stack.AddComponentParameter(23, "Model", UserPasswordForm);
                 // OnValidSubmit fires only after the DataAnnotationsValidator finds the model
                 // valid. SubmitPasswordForm therefore never sees a model that fails its
                 // annotations.

@@ -139,8 +139,7 @@ public class UserDataAndPersonalizationSettings : LocalizableComponentBase
 			return;
 		}
 
-		var newSettings = response.Data as ViewUserSettings;
-		CascadingState.User.Settings = newSettings!;
+		CascadingState.User.Settings = (response.Data as ViewUserSettings)!;
 		CascadingState.User = CascadingState.User;
 	}
 

@@ -269,8 +269,8 @@ namespace Landeza.Client.SharedComponents.Components.Admin
 				__builder.AddAttribute(96, "Columns", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
 					__builder2.OpenComponent<MudBlazor.TemplateColumn<ViewUserStatsIPPoint>>(97);
 					__builder2.AddComponentParameter(98, "Title", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string?>(Localizer["Date"]));
-					__builder2.AddComponentParameter(99, "CellClass", (object?)"tw:whitespace-nowrap");
-					__builder2.AddComponentParameter(100, "SortBy", (System.Func<Landeza.Shared.User.ViewUserStatsIPPoint, object>)((ViewUserStatsIPPoint signIn) => (object)signIn.OccurrenceDate));
+					__builder2.AddComponentParameter(99, "CellClass", "tw:whitespace-nowrap");
+					__builder2.AddComponentParameter(100, "SortBy", (System.Func<Landeza.Shared.User.ViewUserStatsIPPoint, object>)((ViewUserStatsIPPoint signIn) => signIn.OccurrenceDate));
 					__builder2.AddComponentParameter(101, "InitialDirection", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<MudBlazor.SortDirection>(MudBlazor.SortDirection.Descending));
 					__builder2.AddAttribute(102, "CellTemplate", (Microsoft.AspNetCore.Components.RenderFragment<MudBlazor.CellContext<ViewUserStatsIPPoint>>)((context) => (__builder3) => {
 						__builder3.AddContent(103, context.Item.OccurrenceDate.ToLocalTime().ToString("g"));
@@ -279,8 +279,8 @@ namespace Landeza.Client.SharedComponents.Components.Admin
 					__builder2.AddMarkupContent(104, "\n\t\t\t\t\t");
 					__builder2.OpenComponent<MudBlazor.TemplateColumn<ViewUserStatsIPPoint>>(105);
 					__builder2.AddComponentParameter(106, "Title", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string?>(Localizer["Event"]));
-					__builder2.AddComponentParameter(107, "CellClass", (object?)"tw:whitespace-nowrap");
-					__builder2.AddComponentParameter(108, "SortBy", (System.Func<Landeza.Shared.User.ViewUserStatsIPPoint, object>)((ViewUserStatsIPPoint signIn) => (object)SignInLabel(signIn.OccurrenceType)));
+					__builder2.AddComponentParameter(107, "CellClass", "tw:whitespace-nowrap");
+					__builder2.AddComponentParameter(108, "SortBy", (System.Func<Landeza.Shared.User.ViewUserStatsIPPoint, object>)((ViewUserStatsIPPoint signIn) => SignInLabel(signIn.OccurrenceType)));
 					__builder2.AddAttribute(109, "CellTemplate", (Microsoft.AspNetCore.Components.RenderFragment<MudBlazor.CellContext<ViewUserStatsIPPoint>>)((context) => (__builder3) => {
 						__builder3.AddContent(110, SignInLabel(context.Item.OccurrenceType));
 					}));
@@ -289,7 +289,7 @@ namespace Landeza.Client.SharedComponents.Components.Admin
 					__builder2.OpenComponent<MudBlazor.PropertyColumn<ViewUserStatsIPPoint, string>>(112);
 					__builder2.AddComponentParameter(113, "Property", (System.Linq.Expressions.Expression<System.Func<Landeza.Shared.User.ViewUserStatsIPPoint, string>>)(signIn => signIn.IP));
 					__builder2.AddComponentParameter(114, "Title", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string?>(Localizer["Address"]));
-					__builder2.AddComponentParameter(115, "CellClass", (object?)"tw:font-mono tw:break-all");
+					__builder2.AddComponentParameter(115, "CellClass", "tw:font-mono tw:break-all");
 					__builder2.CloseComponent();
 				}));
 				__builder.CloseComponent();
@@ -354,8 +354,8 @@ namespace Landeza.Client.SharedComponents.Components.Admin
 						__builder.AddAttribute(142, "Columns", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
 							__builder2.OpenComponent<MudBlazor.TemplateColumn<ViewUserStatsDataPoint>>(143);
 							__builder2.AddComponentParameter(144, "Title", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string?>(Localizer["Date"]));
-							__builder2.AddComponentParameter(145, "CellClass", (object?)"tw:whitespace-nowrap");
-							__builder2.AddComponentParameter(146, "SortBy", (System.Func<Landeza.Shared.User.ViewUserStatsDataPoint, object>)((ViewUserStatsDataPoint snapshot) => (object)snapshot.DataPointCreationDate));
+							__builder2.AddComponentParameter(145, "CellClass", "tw:whitespace-nowrap");
+							__builder2.AddComponentParameter(146, "SortBy", (System.Func<Landeza.Shared.User.ViewUserStatsDataPoint, object>)((ViewUserStatsDataPoint snapshot) => snapshot.DataPointCreationDate));
 							__builder2.AddComponentParameter(147, "InitialDirection", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<MudBlazor.SortDirection>(MudBlazor.SortDirection.Descending));
 							__builder2.AddAttribute(148, "CellTemplate", (Microsoft.AspNetCore.Components.RenderFragment<MudBlazor.CellContext<ViewUserStatsDataPoint>>)((context) => (__builder3) => {
 								__builder3.AddContent(149, context.Item.DataPointCreationDate.ToLocalTime().ToShortDateString());
@@ -368,11 +368,11 @@ namespace Landeza.Client.SharedComponents.Components.Admin
 							{
 								__builder2.OpenComponent<MudBlazor.TemplateColumn<ViewUserStatsDataPoint>>(150);
 								__builder2.AddComponentParameter(151, "Title", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string?>(Localizer[key]));
-								__builder2.AddComponentParameter(152, "HeaderClass", (object?)"s-cell-end");
-								__builder2.AddComponentParameter(153, "CellClass", (object?)"s-cell-end");
+								__builder2.AddComponentParameter(152, "HeaderClass", "s-cell-end");
+								__builder2.AddComponentParameter(153, "CellClass", "s-cell-end");
 								// A snapshot without this key sorts as the default value of the
 								// count type. Its cell still renders empty through CountLabel.
-								__builder2.AddComponentParameter(154, "SortBy", (System.Func<Landeza.Shared.User.ViewUserStatsDataPoint, object>)((ViewUserStatsDataPoint snapshot) => (object)snapshot.Counts.GetValueOrDefault(key)));
+								__builder2.AddComponentParameter(154, "SortBy", (System.Func<Landeza.Shared.User.ViewUserStatsDataPoint, object>)((ViewUserStatsDataPoint snapshot) => snapshot.Counts.GetValueOrDefault(key)));
 								__builder2.AddAttribute(155, "CellTemplate", (Microsoft.AspNetCore.Components.RenderFragment<MudBlazor.CellContext<ViewUserStatsDataPoint>>)((context) => (__builder3) => {
 									__builder3.AddContent(156, CountLabel(context.Item, key));
 								}));
