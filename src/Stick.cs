@@ -19,8 +19,8 @@ public static class Stick
         // The mobile value applies at every width, then the reset restores rounding from the md
         // breakpoint, then the desktop value squares those corners again. For example, desktop
         // Left with mobile Top gives "tw:rounded-t-none tw:md:rounded-t-md tw:md:rounded-l-none".
-        var css = $"{Base(effMobile)} {ResetLg(effMobile)} {Lg(desktop)}";
-        // Trim removes surrounding spaces when Base or ResetLg returns an empty string for an
+        var css = $"{Base(effMobile)} {ResetMd(effMobile)} {Md(desktop)}";
+        // Trim removes surrounding spaces when Base or ResetMd returns an empty string for an
         // unlisted value.
         return css.Trim();
     }
@@ -42,7 +42,7 @@ public static class Stick
         _ => string.Empty
     };
 
-    private static string Lg(StickStyleEnum s) => s switch
+    private static string Md(StickStyleEnum s) => s switch
     {
         StickStyleEnum.Top => "tw:md:rounded-t-none",
         StickStyleEnum.Right => "tw:md:rounded-r-none",
@@ -60,7 +60,7 @@ public static class Stick
     /// The tw:md:rounded-*-md classes undo the mobile squaring at desktop width, so corners not
     /// named by the desktop style return to medium rounding.
     /// </summary>
-    private static string ResetLg(StickStyleEnum s) => s switch
+    private static string ResetMd(StickStyleEnum s) => s switch
     {
         StickStyleEnum.Top => "tw:md:rounded-t-md",
         StickStyleEnum.Right => "tw:md:rounded-r-md",

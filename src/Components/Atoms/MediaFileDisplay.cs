@@ -60,8 +60,6 @@ public class MediaFileDisplay : LocalizableComponentBase
     [EditorBrowsable(EditorBrowsableState.Never)]
     public Dictionary<string, object> Attributes { get; set; } = new();
 
-    private string base64Data;
-
     private void UpdateFileUrl()
     {
         if (_fileData == null || string.IsNullOrEmpty(_fileType))
@@ -70,9 +68,7 @@ public class MediaFileDisplay : LocalizableComponentBase
             return;
         }
 
-        base64Data = Convert.ToBase64String(_fileData);
-        FileUrl = $"data:{_fileType};base64,{base64Data}";
-        base64Data = null;
+        FileUrl = $"data:{_fileType};base64,{Convert.ToBase64String(_fileData)}";
         StateHasChanged(); // Ensure the component re-renders
     }
 

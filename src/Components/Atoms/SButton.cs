@@ -30,8 +30,8 @@ public class SButton : ComponentBase
     [Parameter] public StickStyleEnum? StickStyleMobile { get; set; }
     [CascadingParameter(Name = "EdgeStick")] public StickStyleEnum? EdgeStick { get; set; }
 
-    // Resolved: StickStyle wins if explicitly set (non-default), else fall back to cascaded edge stick.
-    private StickStyleEnum EffectiveStick => StickStyle != default
+    // StickStyle wins if explicitly set (not None), else fall back to cascaded edge stick.
+    private StickStyleEnum EffectiveStick => StickStyle != StickStyleEnum.None
         ? StickStyle
         : EdgeStick.GetValueOrDefault();
 
@@ -39,14 +39,7 @@ public class SButton : ComponentBase
     /// Stick CSS comes first, then the caller's Class. Trim drops the separator space when either
     /// part is empty, e.g. "" + " " + "wide" gives "wide".
     /// </summary>
-    private string ComposedClass
-    {
-        get
-        {
-            var css = (Stick.Css(EffectiveStick, StickStyleMobile) + " " + Class).Trim();
-            return css;
-        }
-    }
+    private string ComposedClass => (Stick.Css(EffectiveStick, StickStyleMobile) + " " + Class).Trim();
 
     [Parameter] public ButtonType BtnType { get; set; } = ButtonType.Button;
     [Parameter] public Variant BtnVariant { get; set; } = MudC.BtnVariant;

@@ -31,7 +31,7 @@ namespace Landeza.Client.SharedComponents.Components.Atoms
         public string Label { get; set; }
 
         /// <summary>
-        /// The icon to display to the left of the Label, as a CSS class, in the "jos-icon jos-icon-square" or "bi bi-square" format.
+        /// The icon to display to the left of the Label, as a CSS class, in the Font Awesome "fasr fa-square fa-fw " format.
         /// </summary>
         [Parameter]
         public string LeftIconCss { get; set; }

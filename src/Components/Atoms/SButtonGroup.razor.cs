@@ -31,13 +31,13 @@ namespace Landeza.Client.SharedComponents.Components.Atoms
         [Parameter]
         public string Class { get; set; }
 
-        // The metal edge follows the chosen side: the strip's top edge for Top, its bottom edge for Bottom.
-        private StickStyleEnum? Stick => Edge == EdgeSide.Top ? StickStyleEnum.Top : StickStyleEnum.Bottom;
+        // The stuck edge follows the chosen side: the strip's top edge for Top, its bottom edge for Bottom.
+        private StickStyleEnum? EdgeStick => Edge == EdgeSide.Top ? StickStyleEnum.Top : StickStyleEnum.Bottom;
 
         /// <summary>
         /// Any Edge other than Top falls to the bottom class, so None would also yield
-        /// "s-joined-bottom" here and Stick above would yield Bottom. The markup only reads EdgeCss
-        /// and cascades Stick when Edge is not None, which keeps that fallback from ever reaching
+        /// "s-joined-bottom" here and EdgeStick above would yield Bottom. The markup only reads EdgeCss
+        /// and cascades EdgeStick when Edge is not None, which keeps that fallback from ever reaching
         /// the page.
         /// </summary>
         private string EdgeCss => Edge == EdgeSide.Top ? "s-joined-top" : "s-joined-bottom";

@@ -7,7 +7,7 @@ using Landeza.Client.SharedComponents.Models;
 namespace Landeza.Client.SharedComponents.Components.Atoms
 {
     /// <summary>
-    /// Small wrapper about MudBlazor MudButton for conveniance.
+    /// Small wrapper about MudBlazor MudIconButton for conveniance.
     /// </summary>
     public partial class SButtonIcon : ComponentBase
     {
@@ -19,7 +19,7 @@ namespace Landeza.Client.SharedComponents.Components.Atoms
         public string SrLabel { get; set; }
 
         /// <summary>
-        /// The icon to use for the button, as a CSS class, in the "jos-icon jos-icon-square" or "bi bi-square" format.
+        /// The icon to use for the button, as a CSS class, in the Font Awesome "fasr fa-square fa-fw " format.
         /// </summary>
         [Parameter]
         public string IconCss { get; set; }
@@ -53,7 +53,7 @@ namespace Landeza.Client.SharedComponents.Components.Atoms
         private StickStyleEnum EffectiveStick => StickStyle != StickStyleEnum.None ? StickStyle : EdgeStick.GetValueOrDefault();
 
         // "s-icon-button" sets the shared square footprint used by buttons and anchors alike, so this component and
-        // SButtonIconLink line up; the metal edge suffix still tunes the keyplate side.
+        // SButtonIconLink line up; Stick.Css still squares the corners on the stuck side.
         private string ComposedClass => ("s-icon-button " + Stick.Css(EffectiveStick, StickStyleMobile) + " " + Class).Trim();
 
         /// <summary>

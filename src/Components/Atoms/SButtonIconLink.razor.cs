@@ -26,7 +26,7 @@ namespace Landeza.Client.SharedComponents.Components.Atoms
         public string Href { get; set; }
 
         /// <summary>
-        /// Icon to use for the button, as a CSS class, in the "jos-icon jos-icon-square" or "bi bi-square" format.
+        /// Icon to use for the button, as a CSS class, in the Font Awesome "fasr fa-square fa-fw " format.
         /// </summary>
         [Parameter]
         public string IconCss { get; set; }
@@ -51,7 +51,7 @@ namespace Landeza.Client.SharedComponents.Components.Atoms
 
         /// <summary>
         /// Define the type of link (type the destination URL here).
-        /// Can be "Host" (then "#/MyURL"), External ("http[...]"), or empty (default).
+        /// Default leaves it as it is; Tel, MailTo, Sms and JavaScript put their scheme before it.
         /// </summary>
         [Parameter]
         public SButtonLink.LinkType Type { get; set; }

@@ -30,9 +30,9 @@ public class SList<T> : ComponentBase
     public RenderFragment<T> ItemTemplate { get; set; }
 
     /// <summary>
-    /// Optional extra content rendered at the end of each row — typically a set of <c>SIconButton</c>s. It sits
+    /// Optional extra content rendered at the end of each row — typically a set of <c>SButtonIcon</c>s. It sits
     /// alongside the row's main content (link/button/div) rather than nested inside it
-    /// (e.g. <c>&lt;RowActions&gt;&lt;SIconButton OnClick="() =&gt; Edit(context)" /&gt;&lt;/RowActions&gt;</c>).
+    /// (e.g. <c>&lt;RowActions&gt;&lt;SButtonIcon OnClick="() =&gt; Edit(context)" /&gt;&lt;/RowActions&gt;</c>).
     /// </summary>
     [Parameter]
     public RenderFragment<T> RowActions { get; set; }

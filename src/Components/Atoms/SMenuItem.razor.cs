@@ -5,7 +5,7 @@ using Microsoft.AspNetCore.Components.Web;
 namespace Landeza.Client.SharedComponents.Components.Atoms;
 
 /// <summary>
-/// A project-styled wrapper over MudBlazor's <c>MudMenuItem</c> — used inside an <c>SMenu</c>. Provides the
+/// A project-styled wrapper over MudBlazor's <c>MudMenuItem</c> — used inside an <c>SActionMenu</c>. Provides the
 /// project's Tailwind text/icon treatment (inline-flex/gap pattern), a colour-only <see cref="Danger"/> treatment,
 /// and pre-wired link-navigation params (<see cref="Href"/>/<see cref="Target"/>) so a bare menu item
 /// navigates without needing an <c>OnClick</c> navigation handler. Use this instead of a bare

@@ -30,7 +30,7 @@ public class TagsInput : LocalizableComponentBase
 
     /// <summary>
     /// Edited in place: adds and removes change this list directly, and TagsChanged is never
-    /// invoked by the shown code.
+    /// invoked by this component.
     /// </summary>
     [Parameter]
     public List<string> Tags { get; set; } = [];

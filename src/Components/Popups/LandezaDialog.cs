@@ -36,7 +36,7 @@ namespace Landeza.Client.SharedComponents.Components.Popups
 				contentBuilder.OpenElement(2, "p");
 				contentBuilder.AddAttribute(3, "class", "tw:flex tw:items-start tw:gap-3 tw:md:gap-4 tw:text-base tw:leading-normal tw:break-words tw:text-on-surface");
 				contentBuilder.OpenElement(4, "i");
-				contentBuilder.AddAttribute(5, "class", $"{_titleIconClass} tw:shrink-0");
+				contentBuilder.AddAttribute(5, "class", $"{MessageIconCss} tw:shrink-0");
 				contentBuilder.AddAttribute(6, "aria-hidden", "true");
 				contentBuilder.CloseElement();
 				contentBuilder.AddMarkupContent(7, "\n\t\t\t");
@@ -102,7 +102,7 @@ namespace Landeza.Client.SharedComponents.Components.Popups
 			builder.CloseComponent();
 		}
 
-		private string _titleIconClass =>
+		private string MessageIconCss =>
 			PopupStyle switch
 			{
 				PopupStyle.Info => FA.AddCssClassToIcon(FA.AppendColour("fasr fa-circle-info fa-fw ", IconColour.Primary), "fa-2x"),

@@ -1,9 +1,3 @@
-using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.Rendering;
-using Microsoft.AspNetCore.Components.Web;
-using MudBlazor;
-using Landeza.Client.SharedComponents.Models.Enums;
-
 namespace Landeza.Client.SharedComponents;
 
 public enum EdgeSide
