@@ -2,12 +2,12 @@ namespace Landeza.Client.SharedComponents;
 
 /// <summary>
 ///     Constant paths used in the Blazor client.
-///     Replace nomenclators in the App component or Routes component with these constants.
+///     Use these constants in place of literal routes in the App or Routes component.
 /// </summary>
 public abstract class ClientPaths
 {
     /// <summary>
-    ///     Public paths of the BlazorApp4.Client.PerspectiveExchange project.
+    ///     Public paths of the perspective exchange pages.
     /// </summary>
     public static class PerspectiveExchange
     {

@@ -37,15 +37,12 @@ public static class ExtensionMethods
     public static NameValueCollection QueryString(this NavigationManager navigationManager)
     {
         var uri = new Uri(navigationManager.Uri);
-        var queryParams = HttpUtility.ParseQueryString(uri.Query);
-
-        return queryParams;
+        return HttpUtility.ParseQueryString(uri.Query);
     }
 
     public static string QueryString(this NavigationManager navigationManager, string key)
     {
-        var queryParams = navigationManager.QueryString();
-        return queryParams[key];
+        return navigationManager.QueryString()[key];
     }
 
     public static T QueryString<T>(this NavigationManager navigationManager, string key)
@@ -53,11 +50,11 @@ public static class ExtensionMethods
         var queryParams = navigationManager.QueryString();
         var queryParamValue = queryParams[key];
 
-        var queryParamAsType = TypeDescriptor
+        var isConvertible = TypeDescriptor
             .GetConverter(typeof(T))
             .IsValid(queryParamValue);
 
-        return queryParamAsType
+        return isConvertible
             ? (T)Convert.ChangeType(queryParamValue, typeof(T))
             : default;
     }
@@ -72,10 +69,10 @@ public static class ExtensionMethods
                     result.Invalidate(localizer["Unauthorized"], (int)httpStatusCode);
                     break;
                 default:
-                    var str = await httpContent.ReadAsStringAsync(ct);
-                    if (str.Contains("\"title\""))
+                    var body = await httpContent.ReadAsStringAsync(ct);
+                    if (body.Contains("\"title\""))
                     {
-                        var errors = JsonSerializer.Deserialize<ValidationErrors>(str, SUtility.DefaultSerializer);
+                        var errors = JsonSerializer.Deserialize<ValidationErrors>(body, SUtility.DefaultSerializer);
                         if (errors is null)
                             return result.Invalidate(localizer["Invalid validation errors"], (int)httpStatusCode);
                         return result.Invalidate(errors);
@@ -84,7 +81,7 @@ public static class ExtensionMethods
                     {
                         return result.InvalidateHttp(localizer["Backend exception, it's logged and will be fixed."], httpStatusCode);
                     }
-                    result = JsonSerializer.Deserialize<WebResult>(str, SUtility.DefaultSerializer);
+                    result = JsonSerializer.Deserialize<WebResult>(body, SUtility.DefaultSerializer);
                     result.StatusCode = (int)httpStatusCode;
                     break;
             }

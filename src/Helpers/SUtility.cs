@@ -21,7 +21,7 @@ public static class SUtility
     /// </summary>
     public static Calendar Cal = CultureInfo.CurrentCulture.Calendar;
 
-    public const string dateTimeFormat = "dd/MM/yyyy";
+    public const string dateFormat = "dd/MM/yyyy";
     public const string timeFormat = "HH:mm";
     public const string dateTimeFormatExt = "dd/MM/yyyy HH:mm";
     public static JsonSerializerOptions DefaultSerializer => LandezaJson.Web;
@@ -190,8 +190,8 @@ public static class SUtility
     {
         // The seed is the millisecond part of the time (0–999), so calls within the same
         // millisecond give the same value. The result is in [0, n), where n is in [10, 1000).
-        var c = new Random(DateTime.Now.Millisecond);
-        return c.Next(0, c.Next(10, 1000));
+        var random = new Random(DateTime.Now.Millisecond);
+        return random.Next(0, random.Next(10, 1000));
     }
 
     /// <summary>

@@ -19,7 +19,6 @@ using Landeza.Client.SharedComponents.Storage;
 using Landeza.Shared;
 using Landeza.Shared.Json;
 using Landeza.Shared.User;
-using Logger = Microsoft.Extensions.Logging.LogLevel;
 
 namespace Landeza.Client.SharedComponents.Helpers;
 
@@ -45,7 +44,7 @@ public static class ServicesExtensions
         {
             // Production logs only Warning and above; every other environment also logs
             // Information.
-            builder.Logging.SetMinimumLevel(builder.HostEnvironment.IsProduction() ? Logger.Warning : Logger.Information);
+            builder.Logging.SetMinimumLevel(builder.HostEnvironment.IsProduction() ? LogLevel.Warning : LogLevel.Information);
             builder.Logging.Configure(o => o.ActivityTrackingOptions = ActivityTrackingOptions.None);
             // Authorization log messages are filtered out completely at every level.
             builder.Logging.AddFilter("Microsoft.AspNetCore.Authorization.*", LogLevel.None);

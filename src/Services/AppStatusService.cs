@@ -136,7 +136,7 @@ public class AppStatusService
 
     public bool CanShare()
     {
-        return JsSyncRuntime.Invoke<bool>("canShareStuff");
+        return JsSyncRuntime.Invoke<bool>("canShare");
     }
 
     public async ValueTask ShareTextUrl(string title, string text, Uri uri, CancellationToken ct = default)

@@ -89,7 +89,7 @@
 
     // A share sheet the user closes is no failure.
     const share = data => navigator.share(data).catch(e => { if (e.name !== 'AbortError') throw e; });
-    window.canShareStuff = () => !!navigator.share;
+    window.canShare = () => !!navigator.share;
     window.shareText = (title, text) => share({ title, text });
     window.shareTextUrl = (title, text, url) => share({ title, text, url });
 

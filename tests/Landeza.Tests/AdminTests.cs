@@ -266,7 +266,7 @@ public class AdminTests : AppTestContext
     sealed class MobileBrowser(FakeBrowser browser) : IJSInProcessRuntime
     {
         public T Invoke<T>(string id, params object?[]? args) =>
-            id is "canShareStuff" or "mudResizeListener.matchMedia" ? (T)(object)true : browser.Invoke<T>(id, args);
+            id is "canShare" or "mudResizeListener.matchMedia" ? (T)(object)true : browser.Invoke<T>(id, args);
         public ValueTask<T> InvokeAsync<T>(string id, object?[]? args) => ValueTask.FromResult(Invoke<T>(id, args));
         public ValueTask<T> InvokeAsync<T>(string id, CancellationToken ct, object?[]? args) => InvokeAsync<T>(id, args);
     }
