@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Microsoft.AspNetCore.Components;
+using Landeza.Client.SharedComponents.Helpers;
 using Microsoft.AspNetCore.Components.Rendering;
 
 namespace Landeza.Client.SharedComponents.Components.Atoms;
@@ -68,7 +69,7 @@ public class MediaFileDisplay : LocalizableComponentBase
             return;
         }
 
-        FileUrl = $"data:{_fileType};base64,{Convert.ToBase64String(_fileData)}";
+        FileUrl = SUtility.GetDataUrl(_fileType, Convert.ToBase64String(_fileData));
         StateHasChanged(); // Ensure the component re-renders
     }
 
