@@ -470,7 +470,8 @@ __builder.CloseComponent();
 
 			// The left list gets a ticked entry for the new name, or its known entry is ticked, so
 			// it matches the group list.
-			if (!AllUsers.Any(u => u.UserName == SearchText))
+			KnownUser? knownUser = AllUsers.FirstOrDefault(u => u.UserName == SearchText);
+			if (knownUser is null)
 			{
 				AllUsers.Add(new KnownUser
 				{
@@ -480,7 +481,7 @@ __builder.CloseComponent();
 			}
 			else
 			{
-				AllUsers.First(u => u.UserName == SearchText).IsSelected = true;
+				knownUser.IsSelected = true;
 			}
 
 			ErrorMessage = null;
